@@ -16,9 +16,9 @@ namespace PhotoSync
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             labelVersion.Text = "v" + assembly.GetName().Version.ToString();
 
-            labelNetworkInfo.Text = PhotoSync.Strings.labelNetworkInfo;
-            this.Text = PhotoSync.Strings.aboutPhotoSync;
-            label1.Text = PhotoSync.Strings.Application;
+            labelNetworkInfo.Text = global::PhotoSync.Strings.labelNetworkInfo;
+            this.Text = global::PhotoSync.Strings.aboutPhotoSync;
+            label1.Text = global::PhotoSync.Strings.Application;
 
             // The list is built as RTF so adapter names can be bold.
             networkInterfaces.Rtf = InterfaceSummary();
@@ -80,7 +80,7 @@ namespace PhotoSync
                         if (ip_string.Length > 0)
                         {
                             outputBuffer.Add("\\b " + adapter.Name + "\\b0\\par");
-                            outputBuffer.Add("\\b " + "IP" + "\\b0: " + ip_string + "  \\b " + "Port" + "\\b0: " + PhotoSync.Properties.Settings.Default.port + "\\par");
+                            outputBuffer.Add("\\b " + "IP" + "\\b0: " + ip_string + "  \\b " + "Port" + "\\b0: " + global::PhotoSync.Properties.Settings.Default.port + "\\par");
                             outputBuffer.Add("\\par");
                         }
                     }

@@ -10,10 +10,10 @@ namespace PhotoSync
         {
             InitializeComponent();
 
-            this.Text = PhotoSync.Strings.applog;
-            labelLogField.Text = PhotoSync.Strings.labelLogField;
-            button1.Text = PhotoSync.Strings.Close;
-            buttonClear.Text = PhotoSync.Strings.Clear;
+            this.Text = global::PhotoSync.Strings.applog;
+            labelLogField.Text = global::PhotoSync.Strings.labelLogField;
+            button1.Text = global::PhotoSync.Strings.Close;
+            buttonClear.Text = global::PhotoSync.Strings.Clear;
 
             try
             {
@@ -24,7 +24,7 @@ namespace PhotoSync
             }
             catch (Exception ex)
             {
-                logtext.Text = PhotoSync.Strings.msgCannotReadLogfile + ": " + ex.Message;
+                logtext.Text = global::PhotoSync.Strings.msgCannotReadLogfile + ": " + ex.Message;
             }
             // Puts the caret after the last entry.
             logtext.SelectionStart = logtext.Text.Length;

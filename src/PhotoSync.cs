@@ -2940,7 +2940,7 @@ namespace PhotoSync
 					// Invokes NotifyIcon's non-public ShowContextMenu through reflection, so this
 					// depends on that member existing under this name.
 					MethodInfo mi = typeof(NotifyIcon).GetMethod("ShowContextMenu", BindingFlags.Instance | BindingFlags.NonPublic);
-					mi.Invoke(this.trayIcon, null);
+					if (mi != null) mi.Invoke(this.trayIcon, null); // Mono's NotifyIcon has no ShowContextMenu
 				}
 			}
 		}
@@ -3237,7 +3237,7 @@ namespace PhotoSync
 			// 
 			// serviceController
 			// 
-			this.serviceController.ServiceName = "Bonjour Service";
+			if (Type.GetType("Mono.Runtime") == null) this.serviceController.ServiceName = "Bonjour Service"; // Mono's ServiceController throws here
 			// 
 			// sendToDialog
 			// 
