@@ -557,7 +557,10 @@ namespace PhotoSync
 		
 		private void stopWatchFolder()
 		{
-			
+			if (autotransferTimer != null)
+			{
+				stopAutotransferTimer();
+			}
 		}
 		
 		private void startWatchFolder()
@@ -1408,8 +1411,8 @@ namespace PhotoSync
 				buttonDeleteRow.Enabled = true;
 			}
 			
-			// When no active save path is found afterwards, the first folder is made active.
-			if (this.getSavePath() == null) {
+			// When the edited list has no active folder afterwards, the first folder is made active.
+			if (((ReceiveFoldersDataSource)receiveFoldersDataSourceBindingSource.DataSource).getActiveFolder() == null) {
 				((ReceiveFoldersDataSource)receiveFoldersDataSourceBindingSource.DataSource)[0].active = true;
 				receiveFoldersDataSourceBindingSource.ResetBindings(false);
 			}
