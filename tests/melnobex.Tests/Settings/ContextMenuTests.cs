@@ -1,0 +1,38 @@
+using System.Reflection;
+using Microsoft.Win32;
+using Xunit;
+
+namespace PhotoSync.Tests
+{
+    public class ContextMenuTests
+    {
+        private static readonly string[] Keys = { @"*\shell\melnobex", @"Directory\shell\melnobex" };
+
+        private static void RunMain(params string[] args)
+        {
+            typeof(PhotoSync).Assembly.GetType("PhotoSync.Program")
+                .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { args });
+        }
+
+        /// <summary>The elevated "-shellExtension 1" start writes the entries, "0" removes them.</summary>
+        [Fact]
+        public void ShellExtensionStartWritesAndRemovesEntries()
+        {
+            RunMain("-shellExtension", "1");
+            foreach (string name in Keys)
+            {
+                using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(name))
+                using (RegistryKey command = key.OpenSubKey("command"))
+                {
+                    Assert.Equal(Strings.sendToPhotoSync, key.GetValue(""));
+                    Assert.EndsWith("\" -useOldInstance \"%1\"", (string)command.GetValue(""));
+                }
+            }
+
+            RunMain("-shellExtension", "0");
+            foreach (string name in Keys)
+                Assert.Null(Registry.ClassesRoot.OpenSubKey(name));
+        }
+    }
+}
