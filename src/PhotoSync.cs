@@ -1132,6 +1132,7 @@ namespace PhotoSync
 			DataGridViewCellStyle aDataGridViewCellStyle = new DataGridViewCellStyle();
 			aDataGridViewCellStyle.SelectionBackColor = SystemColors.Highlight;
 			aDataGridViewCellStyle.SelectionForeColor = SystemColors.HighlightText;
+			aDataGridViewCellStyle.Font = dataGridManualDevices.Font; // Mono paints no cell without one
 			
 			dataGridManualDevices.DefaultCellStyle = aDataGridViewCellStyle;
 			
@@ -1178,6 +1179,7 @@ namespace PhotoSync
 			DataGridViewCellStyle aDataGridViewCellStyle = new DataGridViewCellStyle();
 			aDataGridViewCellStyle.SelectionBackColor = Color.White;
 			aDataGridViewCellStyle.SelectionForeColor = Color.Black;
+			aDataGridViewCellStyle.Font = receiveFoldersGridView.Font; // Mono paints no cell without one
 			
 			// reobtain datasource because we have changed the colors
 			ReceiveFoldersDataSource a = new ReceiveFoldersDataSource();

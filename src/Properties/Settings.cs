@@ -11,6 +11,17 @@ namespace PhotoSync.Properties {
             }
         }
 
+        /// <summary>
+        /// Mono writes a setting that still holds its default as an empty value, which reads back
+        /// as "" (uploadFiles then gives no list): each value is set again before it is saved.
+        /// </summary>
+        public override void Save() {
+            foreach (global::System.Configuration.SettingsProperty property in Properties) {
+                this[property.Name] = this[property.Name];
+            }
+            base.Save();
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public int FilterIndex {
