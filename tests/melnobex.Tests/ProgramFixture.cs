@@ -64,7 +64,10 @@ namespace PhotoSync.Tests
             WaitFor(() => failure != null || (instance.GetValue(null) is PhotoSync form && form.IsHandleCreated), 60000);
             if (failure != null)
                 throw failure;
-            return (PhotoSync)instance.GetValue(null);
+            PhotoSync main = (PhotoSync)instance.GetValue(null);
+            // The message loop answers only after Load has run.
+            main.Invoke(new Action(() => { }));
+            return main;
         }
     }
 }
