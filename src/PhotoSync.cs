@@ -1135,6 +1135,7 @@ namespace PhotoSync
 			DataGridViewCellStyle aDataGridViewCellStyle = new DataGridViewCellStyle();
 			aDataGridViewCellStyle.SelectionBackColor = SystemColors.Highlight;
 			aDataGridViewCellStyle.SelectionForeColor = SystemColors.HighlightText;
+			aDataGridViewCellStyle.Font = dataGridManualDevices.Font; // Mono paints no cell without one
 			
 			dataGridManualDevices.DefaultCellStyle = aDataGridViewCellStyle;
 			
@@ -1181,6 +1182,7 @@ namespace PhotoSync
 			DataGridViewCellStyle aDataGridViewCellStyle = new DataGridViewCellStyle();
 			aDataGridViewCellStyle.SelectionBackColor = Color.White;
 			aDataGridViewCellStyle.SelectionForeColor = Color.Black;
+			aDataGridViewCellStyle.Font = receiveFoldersGridView.Font; // Mono paints no cell without one
 			
 			// reobtain datasource because we have changed the colors
 			ReceiveFoldersDataSource a = new ReceiveFoldersDataSource();
