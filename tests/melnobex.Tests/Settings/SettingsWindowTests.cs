@@ -37,6 +37,15 @@ namespace PhotoSync.Tests
             return folders.ToArray();
         }
 
+        /// <summary>Selects one row of the receive grid, as a click on it does.</summary>
+        private static DataGridView Select(int row)
+        {
+            DataGridView grid = Control<DataGridView>("receiveFoldersGridView");
+            grid.ClearSelection();
+            grid.Rows[row].Selected = true;
+            return grid;
+        }
+
         private static ReceiveFoldersDataSource Edited()
         {
             return (ReceiveFoldersDataSource)Control<BindingSource>("receiveFoldersDataSourceBindingSource").DataSource;
@@ -98,7 +107,7 @@ namespace PhotoSync.Tests
 
             ProgramFixture.Ui(() =>
             {
-                Control<DataGridView>("receiveFoldersGridView").Rows[1].Selected = true;
+                Select(1);
                 Click("buttonDeleteRow_Click");
                 Assert.True(Edited()[0].active);
                 Click("buttonOK_Click");
@@ -120,9 +129,7 @@ namespace PhotoSync.Tests
 
             ProgramFixture.Ui(() =>
             {
-                DataGridView grid = Control<DataGridView>("receiveFoldersGridView");
-                grid.Rows[2].Selected = true;
-                Click(handler, grid, new DataGridViewCellEventArgs(0, 2));
+                Click(handler, Select(2), new DataGridViewCellEventArgs(0, 2));
                 Click("buttonOK_Click");
             });
 
