@@ -49,6 +49,8 @@ namespace PhotoSync.Tests
             if (File.Exists(config))
                 File.Delete(config);
             Properties.Settings.Default.Reload();
+            // The single-instance pipe lives in the temporary folder, which the tests keep apart.
+            Directory.CreateDirectory(Path.GetTempPath());
 
             Exception failure = null;
             Thread ui = new Thread(() =>
@@ -61,9 +63,10 @@ namespace PhotoSync.Tests
             ui.Start();
             // The instance field, not Instance, which would build the form on this thread.
             FieldInfo instance = typeof(PhotoSync).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
-            WaitFor(() => failure != null || (instance.GetValue(null) is PhotoSync form && form.IsHandleCreated), 60000);
+            WaitFor(() => failure != null || !ui.IsAlive || (instance.GetValue(null) is PhotoSync form && form.IsHandleCreated), 60000);
             if (failure != null)
                 throw failure;
+            Assert.True(ui.IsAlive, "the start ended: it handed its arguments to a running instance");
             PhotoSync main = (PhotoSync)instance.GetValue(null);
             // The message loop answers only after Load has run.
             main.Invoke(new Action(() => { }));
