@@ -1136,6 +1136,7 @@ namespace PhotoSync
 			aDataGridViewCellStyle.SelectionBackColor = SystemColors.Highlight;
 			aDataGridViewCellStyle.SelectionForeColor = SystemColors.HighlightText;
 			aDataGridViewCellStyle.Font = dataGridManualDevices.Font; // Mono paints no cell without one
+			aDataGridViewCellStyle.ForeColor = dataGridManualDevices.ForeColor; // nor text without one
 			
 			dataGridManualDevices.DefaultCellStyle = aDataGridViewCellStyle;
 			
@@ -1183,6 +1184,7 @@ namespace PhotoSync
 			aDataGridViewCellStyle.SelectionBackColor = Color.White;
 			aDataGridViewCellStyle.SelectionForeColor = Color.Black;
 			aDataGridViewCellStyle.Font = receiveFoldersGridView.Font; // Mono paints no cell without one
+			aDataGridViewCellStyle.ForeColor = receiveFoldersGridView.ForeColor; // nor text without one
 			
 			// reobtain datasource because we have changed the colors
 			ReceiveFoldersDataSource a = new ReceiveFoldersDataSource();
@@ -1196,7 +1198,13 @@ namespace PhotoSync
 			// A double click goes through the same handler as a single click.
 			receiveFoldersGridView.CellDoubleClick += receiveFoldersGridView_CellClick;
 			receiveFoldersGridView.CellValueChanged += receiveFoldersGridView_CellValueChanged;
-			
+			// Mono generates the columns anew for each new list, so they are set up after each binding.
+			receiveFoldersGridView.DataBindingComplete += (sender, e) => initReceiveGridColumns();
+			initReceiveGridColumns();
+		}
+		
+		private void initReceiveGridColumns()
+		{
 			receiveFoldersGridView.Columns[0].HeaderText = Strings.Default;
 			receiveFoldersGridView.Columns[1].HeaderText = Strings.Title;
 			receiveFoldersGridView.Columns[2].HeaderText = Strings.Path;
@@ -2129,6 +2137,7 @@ namespace PhotoSync
 				f.Add(g);
 			}
 			
+			receiveFoldersDataSourceBindingSource.Position = 0; // Mono throws when it lies past the new list
 			receiveFoldersDataSourceBindingSource.DataSource = f;
 			if (((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Count < 2) {
 				buttonDeleteRow.Enabled = false;
@@ -2344,6 +2353,7 @@ namespace PhotoSync
 			}
 			else
 			{
+				this.loadFormValuesFromDefaults(); // as in menuItemSettings_Click
 				this.Show();
 				this.WindowState = FormWindowState.Normal;
 			}
@@ -2373,6 +2383,7 @@ namespace PhotoSync
 
 		public void menuItemSettings_Click(Object sender, EventArgs e)
 		{
+			this.loadFormValuesFromDefaults(); // Mono raises no VisibleChanged on the first Show after Load
 			this.Show();
 			this.WindowState = FormWindowState.Normal;
 		}

@@ -97,6 +97,40 @@ namespace PhotoSync.Tests
         }
 
         /// <summary>
+        /// Opening the window shows the saved values, also the first time, whatever an earlier
+        /// opening left (a later row current), and the new folder list keeps its column setup.
+        /// </summary>
+        [Fact]
+        public void OpeningShowsTheSavedValues()
+        {
+            Properties.Settings.Default.showQuickstart = false;
+            SaveFolders(3, 0);
+            Properties.Settings.Default.showQuickstart = true;
+            Properties.Settings.Default.Save();
+            ProgramFixture.Ui(() =>
+            {
+                Click("menuItemSettings_Click");
+                Assert.True(Control<CheckBox>("showQuickStartOnStartup").Checked);
+                Control<TabControl>("tabControl").SelectedTab = Control<TabPage>("receive");
+                DataGridView grid = Control<DataGridView>("receiveFoldersGridView");
+                grid.CurrentCell = grid.Rows[2].Cells[1];
+            });
+
+            Properties.Settings.Default.receiveDirectories = new ReceiveFoldersDataSource { new ReceiveFolder { path = Path.GetTempPath(), title = "t", active = true } };
+            Properties.Settings.Default.Save();
+            ProgramFixture.Ui(() =>
+            {
+                Click("buttonCancel_Click");
+                Click("menuItemSettings_Click");
+                DataGridView grid = Control<DataGridView>("receiveFoldersGridView");
+                Assert.Single(Edited());
+                Assert.True(grid.Columns[0].ReadOnly);
+                Assert.False(grid.Columns[3].Visible);
+                Click("buttonCancel_Click");
+            });
+        }
+
+        /// <summary>
         /// Deleting the active folder makes the first one active in the edited list; OK saves one
         /// active folder, and each folder keeps its own uuid.
         /// </summary>
