@@ -397,8 +397,8 @@ namespace PhotoSync {
 		/// </summary>
 		protected void startRotator(HttpRequestHead request) {
 			//main thread
-			PhotoSync.Instance.isTransferring = true;
 			stopRotator(request);
+			PhotoSync.Instance.isTransferring = true;
 			if (Settings.Default.showBalloonTips) {
 				container.trayIcon.ShowBalloonTip(1000, Strings.Application, Strings.transferringStarting, ToolTipIcon.Info);
 			}
@@ -1103,12 +1103,13 @@ namespace PhotoSync {
 
 						string saveTo=null;
 						string saveFolder=null;
-						// saveFolder is null when not flat and no subfolders were sent.
-						// Directory.Exists(null) is false, so the loop tries to create a null path
-						// and ends the transfer with an error.
+						// Not flat and no subfolders sent: <target>/<device name>/<album name>.
 						if (flatSave || targetSubFolders.Length>0) {
 							saveTo = Path.Combine(targetPathForRequest(request), targetSubFolders, requestedFile);
 							saveFolder=Path.Combine(targetPathForRequest(request), targetSubFolders);
+						} else {
+							saveFolder = Path.Combine(targetPathForRequest(request), deviceNameForRequest(request), folderNameForRequest(request));
+							saveTo = Path.Combine(saveFolder, requestedFile);
 						}
 						// The loop runs at most once, because a successful create breaks out and a
 						// failure returns.
@@ -1138,6 +1139,7 @@ namespace PhotoSync {
 								return;
 							} else {
 								saveFolder = newSaveFolder;
+								saveTo = Path.Combine(saveFolder, requestedFile);
 							}
 						}
 
@@ -1218,9 +1220,6 @@ namespace PhotoSync {
 										log.Error("An error occured comparing file " + saveTo + ": " + e.Message);
 									}
 								}
-								// saveTo stays null when the save is not flat and no target
-								// subfolders were sent, because saveFolder and saveTo are only set
-								// in that branch.
 								if (!sameFile) {
 									bool hadMoveError = false;
 									FileInfo tempInfo = new FileInfo(tempFileName);

@@ -1,18 +1,25 @@
-// PENDING: minimal declarations, replaced by the real HTTP server.
+// Stand-in for the Kayak HTTP server library the program was written against (no registry serves
+// it). Written from its callers, PhotoSyncRequestDelegate and Worker: the data and socket types.
 using System;
-using System.Collections.Generic;
+
 namespace Kayak
 {
+    /// <summary>The peer of a connection, handed to IServerConnectionDelegate.OnPeerHangUp.</summary>
     public interface ISocket { }
-    public interface IDataConsumer { void OnError(Exception e); bool OnData(ArraySegment<byte> data, Action continuation); void OnEnd(); }
-    public interface IDataProducer { IDisposable Connect(IDataConsumer channel); }
-}
-namespace Kayak.Http
-{
-    public struct HttpRequestHead { public string Method; public string Uri; public IDictionary<string, string> Headers; }
-    public interface IHttpResponseHead { string Status { get; } IDictionary<string, string> Headers { get; } }
-    public class HttpResponseHead : IHttpResponseHead { public string Status { get; set; } public IDictionary<string, string> Headers { get; set; } }
-    public interface IHttpResponseDelegate { void OnResponse(IHttpResponseHead head, Kayak.IDataProducer body); }
-    public interface IHttpRequestDelegate { void OnRequest(HttpRequestHead head, Kayak.IDataProducer body, IHttpResponseDelegate response); }
-    public interface IServerConnectionDelegate { void OnPeerHangUp(Kayak.ISocket socket); void OnError(Exception e); }
+
+    /// <summary>
+    /// Takes a stream of data. OnData's segment is the consumer's to keep. Exactly one of OnEnd
+    /// (all data arrived) or OnError (the stream broke) ends it.
+    /// </summary>
+    public interface IDataConsumer
+    {
+        void OnError(Exception e);
+        bool OnData(ArraySegment<byte> data, Action continuation);
+        void OnEnd();
+    }
+
+    public interface IDataProducer
+    {
+        IDisposable Connect(IDataConsumer channel);
+    }
 }
