@@ -22,6 +22,7 @@ namespace PhotoSync.Tests
         readonly string root = Path.Combine(Path.GetTempPath(), "melnobex-tests", "receive-" + Guid.NewGuid().ToString("N"));
         readonly string active, other;
         readonly ReceiveFolder otherFolder;
+        readonly ReceiveFoldersDataSource programFolders;
         readonly int port;
         readonly Worker worker;
         readonly Thread thread;
@@ -31,7 +32,10 @@ namespace PhotoSync.Tests
             active = Directory.CreateDirectory(Path.Combine(root, "active")).FullName;
             other = Directory.CreateDirectory(Path.Combine(root, "other")).FullName;
             otherFolder = new ReceiveFolder { active = false, title = "Other", path = other };
+            // The UI thread takes an Invoke only after Load, which sets the receive folders up.
+            ProgramFixture.Ui(() => { });
             Properties.Settings settings = Properties.Settings.Default;
+            programFolders = settings.receiveDirectories;
             settings.openAfterTransfer = false;
             settings.ignorePermissionSettings = true;
             settings.flatSave = true;
@@ -42,24 +46,37 @@ namespace PhotoSync.Tests
             probe.Start();
             port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            int programPort = settings.port;
-            settings.port = port;
-            try
+            worker = NewWorkerOn(port);
+            thread = new Thread(worker.DoWork);
+            thread.Start();
+        }
+
+        /// <summary>
+        /// A Worker on the port, built on the UI thread as startWorker does, so that the program
+        /// never sees the port setting changed.
+        /// </summary>
+        Worker NewWorkerOn(int workerPort)
+        {
+            return ProgramFixture.Ui(() =>
             {
-                worker = new Worker(main, active, main.trayIcon, false);
-                thread = new Thread(worker.DoWork);
-                thread.Start();
-            }
-            finally
-            {
-                settings.port = programPort;
-            }
+                int programPort = Properties.Settings.Default.port;
+                Properties.Settings.Default.port = workerPort;
+                try
+                {
+                    return new Worker(main, active, main.trayIcon, false);
+                }
+                finally
+                {
+                    Properties.Settings.Default.port = programPort;
+                }
+            });
         }
 
         public void Dispose()
         {
             worker.RequestStop();
             Assert.True(thread.Join(5000), "DoWork did not end after RequestStop");
+            Properties.Settings.Default.receiveDirectories = programFolders;
             Directory.Delete(root, true);
         }
 
@@ -92,16 +109,8 @@ namespace PhotoSync.Tests
         [Fact]
         public void APortInUseFailsInTheConstructor()
         {
-            int programPort = Properties.Settings.Default.port;
-            Properties.Settings.Default.port = port;
-            try
-            {
-                Assert.ThrowsAny<SocketException>(() => new Worker(main, active, main.trayIcon, false));
-            }
-            finally
-            {
-                Properties.Settings.Default.port = programPort;
-            }
+            Exception failure = Record.Exception(() => NewWorkerOn(port));
+            Assert.IsType<SocketException>(failure.GetBaseException());
         }
 
         [Fact]
