@@ -32,8 +32,6 @@ namespace PhotoSync.Tests
             active = Directory.CreateDirectory(Path.Combine(root, "active")).FullName;
             other = Directory.CreateDirectory(Path.Combine(root, "other")).FullName;
             otherFolder = new ReceiveFolder { active = false, title = "Other", path = other };
-            // The UI thread takes an Invoke only after Load, which sets the receive folders up.
-            ProgramFixture.Ui(() => { });
             Properties.Settings settings = Properties.Settings.Default;
             programFolders = settings.receiveDirectories;
             settings.openAfterTransfer = false;
