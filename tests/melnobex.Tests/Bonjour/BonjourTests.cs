@@ -46,6 +46,7 @@ namespace PhotoSync.Tests
         public void RestartServiceAnnouncesTheProgramAgainAndABrowserFindsResolvesAndLosesIt()
         {
             PhotoSync main = ProgramFixture.Main;
+            Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => main.photoSyncServiceIsRunning), DetectorWait));
             Assert.False(ProgramFixture.Ui(() =>
             {
                 main.menuItemRestartPhotoSyncService_Click(null, EventArgs.Empty);
