@@ -3,6 +3,7 @@ using Xunit;
 
 namespace PhotoSync.Tests
 {
+    /// <summary>The quick start window, on the program's UI thread.</summary>
     public class QuickstartTests
     {
         /// <summary>"Don't show again" clears and saves the option; "later" keeps it.</summary>
@@ -14,11 +15,13 @@ namespace PhotoSync.Tests
             Properties.Settings.Default.showQuickstart = true;
             Properties.Settings.Default.Save();
 
-            QuickstartForm form = new QuickstartForm(true);
-            form.Show();
-            ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-
-            Assert.True(form.IsDisposed);
+            Assert.True(ProgramFixture.Ui(() =>
+            {
+                QuickstartForm form = new QuickstartForm(true);
+                form.Show();
+                ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+                return form.IsDisposed;
+            }));
             Properties.Settings.Default.Reload();
             Assert.Equal(expected, Properties.Settings.Default.showQuickstart);
         }
@@ -27,11 +30,14 @@ namespace PhotoSync.Tests
         [Fact]
         public void MenuWindowOffersNoDontShowAgain()
         {
-            using (QuickstartForm form = new QuickstartForm())
+            ProgramFixture.Ui(() =>
             {
-                Assert.Empty(form.Controls.Find("buttonDontShowAgain", true));
-                Assert.Single(form.Controls.Find("buttonContinue", true));
-            }
+                using (QuickstartForm form = new QuickstartForm())
+                {
+                    Assert.Empty(form.Controls.Find("buttonDontShowAgain", true));
+                    Assert.Single(form.Controls.Find("buttonContinue", true));
+                }
+            });
         }
     }
 }
