@@ -225,10 +225,9 @@ namespace PhotoSync
                                 {
                                     p2Date = File.GetCreationTime(p2);
                                 }
-                                // The date is compared as a formatted string. "hh" is a 12-hour
-                                // clock, so 13:00 (formats as "01") sorts before 12:00 on the same
-                                // day.
-                                return (p1Date.ToString("yyyyMMddhhmmssffff").CompareTo(p2Date.ToString("yyyyMMddhhmmssffff")));
+                                // The date is compared as a formatted string, with the 24-hour
+                                // clock "HH" so afternoon files sort after morning ones.
+                                return (p1Date.ToString("yyyyMMddHHmmssffff").CompareTo(p2Date.ToString("yyyyMMddHHmmssffff")));
                             });
                             break;
                         }
@@ -255,9 +254,9 @@ namespace PhotoSync
                                 {
                                     p2Date = File.GetCreationTime(p2);
                                 }
-                                // Same 12-hour string comparison as the ascending case, with the
+                                // Same string comparison as the ascending case, with the
                                 // operands swapped.
-                                return (p2Date.ToString("yyyyMMddhhmmssffff").CompareTo(p1Date.ToString("yyyyMMddhhmmssffff")));
+                                return (p2Date.ToString("yyyyMMddHHmmssffff").CompareTo(p1Date.ToString("yyyyMMddHHmmssffff")));
                             });
                             break;
                         }

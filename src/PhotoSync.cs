@@ -2717,7 +2717,7 @@ namespace PhotoSync
 			// pattern, separated by "|", which OpenFileDialog expects in pairs.
 			sendToDialog.Filter = String.Format("{0:#}{1:#}{2:#}{3:#}{4:#}{5:#}{6:#}{7:#}",
 			                                    Strings.FilterAllPhotosAndVideos,
-			                                    "|*.jpg;*.jpeg;*.png;*.gif;*.tiff;*.tif,*.heic;*.mov;*.mp4;*.m4v;*.avi;*.mpg;*.mts;*.asf;*.wma;*.wmv;*.wm;*.crw;*.cr2;*.raw;*.rw2;*.nef;*.srf;*.sr2;*.arw;*.pef;*.orf;*.raf;*.dng;*.mrw|",
+			                                    "|*.jpg;*.jpeg;*.png;*.gif;*.tiff;*.tif;*.heic;*.mov;*.mp4;*.m4v;*.avi;*.mpg;*.mts;*.asf;*.wma;*.wmv;*.wm;*.crw;*.cr2;*.raw;*.rw2;*.nef;*.srf;*.sr2;*.arw;*.pef;*.orf;*.raf;*.dng;*.mrw|",
 			                                    Strings.FilterPhotos,
 			                                    " (*.jpg;*.jpeg;*.png;*.gif;*.tiff;*.tif;*.heic)|*.jpg;*.jpeg;*.png;*.gif;*.tiff;*.tif;*.heic|",
 			                                    Strings.FilterVideos,
@@ -2731,8 +2731,8 @@ namespace PhotoSync
 			
 			if (sendToDialog.ShowDialog() == DialogResult.OK)
 			{
-				// The dialog folder and the chosen filter are remembered for the next send.
-				Properties.Settings.Default.InitialDirectory = sendToDialog.InitialDirectory;
+				// The chosen files' folder and the chosen filter are remembered for the next send.
+				Properties.Settings.Default.InitialDirectory = Path.GetDirectoryName(sendToDialog.FileName);
 				Properties.Settings.Default.FilterIndex = sendToDialog.FilterIndex;
 				Properties.Settings.Default.Save();
 				
