@@ -63,6 +63,7 @@ namespace PhotoSync.Tests
             }
             finally
             {
+                ProgramFixture.Ui(() => Application.OpenForms.OfType<BonjourScanner>().ToList().ForEach(f => SendKit.Get<Button>(f, "buttonCancel").PerformClick()));
                 phone.Stop();
             }
         }

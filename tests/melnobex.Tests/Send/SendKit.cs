@@ -47,6 +47,8 @@ namespace PhotoSync.Tests
         /// <summary>Sends as they come, unresized, with no resume prompt and no saved devices.</summary>
         public static void SendSettings(int fileSort, bool manualMode)
         {
+            // The program's start reloads the settings, so it comes first.
+            ProgramFixture.Main.ToString();
             Properties.Settings.Default.fileSort = fileSort;
             Properties.Settings.Default.transferModeManual = manualMode;
             Properties.Settings.Default.manualIP = "";
