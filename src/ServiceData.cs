@@ -5,7 +5,7 @@ namespace PhotoSync
     /// <summary>
     /// What the scanner knows of a found device: the resolved Bonjour service, or a saved manual
     /// device and its alive answer. A Bonjour device tells its kind in the TXT record: system
-    /// ("win", "mac", "ios", "android"), device (the model, e.g. "iPhone", "iPad", "iPod_touch")
+    /// ("win", "mac", "ios", "android"), device (the model, e.g. "iPhone", "iPad", "iPod touch")
     /// and os (the system version).
     /// </summary>
     public class ServiceData
@@ -54,13 +54,11 @@ namespace PhotoSync
                 case "win": return "Windows";
                 case "mac": return "Mac";
             }
-            switch (model)
+            // The model stays as the device gives it, since the scanner compares it with
+            // "iphone", "ipad" and "ipod touch".
+            if (string.IsNullOrEmpty(model))
             {
-                case "iPhone": return Strings.iPhone;
-                case "iPad": return Strings.iPad;
-                case "iPod_touch": return Strings.iPod_touch;
-                case null:
-                case "": return "android".Equals(system) ? Strings.Android : Strings.UnknownDevice;
+                return "android".Equals(system) ? Strings.Android : Strings.UnknownDevice;
             }
             return model;
         }
