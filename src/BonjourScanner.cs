@@ -281,6 +281,7 @@ namespace PhotoSync
             DataGridViewCellStyle s = new DataGridViewCellStyle();
             s.SelectionBackColor = Color.DodgerBlue;
             s.SelectionForeColor = Color.White;
+            s.Font = this.gridView.Font; // Mono paints no cell without one
             this.gridView.DefaultCellStyle = s;
 
             this.gridView.SelectionChanged += new EventHandler(this.gridView_SelectionChanged);

@@ -36,6 +36,10 @@ namespace PhotoSync.Tests
                 Assert.True(ProgramFixture.WaitFor(() => (row = ProgramFixture.Ui(() => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => name.Equals(r.Cells[0].Value)))) != null, 20000));
                 Assert.Equal("iPhone", ProgramFixture.Ui(() => row.Cells[1].Value));
 
+                // The first row, chosen by the grid itself, may be another device whose albums
+                // would land under whichever row is chosen when they come.
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<System.Collections.Generic.List<string>>(scanner, "retrieving").Count == 0), 30000));
+
                 // Choosing it lists its albums after "Create new album"; that entry asks for a name.
                 ProgramFixture.Ui(() => grid.CurrentCell = row.Cells[0]);
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => albums.Visible && albums.Items.Count == 2)));
