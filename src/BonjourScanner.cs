@@ -278,10 +278,10 @@ namespace PhotoSync
             this.gridView.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             this.gridView.RowHeadersVisible = false;
 
-            DataGridViewCellStyle s = new DataGridViewCellStyle();
+            // Starts from the grid's own style: Mono paints no cell whose style lacks font and colours.
+            DataGridViewCellStyle s = new DataGridViewCellStyle(this.gridView.DefaultCellStyle);
             s.SelectionBackColor = Color.DodgerBlue;
             s.SelectionForeColor = Color.White;
-            s.Font = this.gridView.Font; // Mono paints no cell without one
             this.gridView.DefaultCellStyle = s;
 
             this.gridView.SelectionChanged += new EventHandler(this.gridView_SelectionChanged);
@@ -1119,9 +1119,10 @@ namespace PhotoSync
                     this.currentAlbumSelection = current.selectedAlbum;
                     if (this.albumlists[selectedDevice] != null)
                     {
-                        // Replaces item 0 so the "Change album selection" entry stays last.
-                        this.albumList.Items.RemoveAt(0);
-                        this.albumList.Items.Insert(0, this.currentAlbumSelection); 
+                        // Replaces item 0 in place so the "Change album selection" entry stays
+                        // last; removing the selected item would first raise this handler with
+                        // index -1.
+                        this.albumList.Items[0] = this.currentAlbumSelection;
                         this.albumList.SelectedIndex = 0;
                         this.albumList.Refresh();
                     }

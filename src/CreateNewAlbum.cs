@@ -33,7 +33,7 @@ namespace PhotoSync
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             AcceptButton = buttonCreate;
             CancelButton = buttonCancel;
             Controls.AddRange(new Control[] { label, textName, buttonCreate, buttonCancel });

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -7,24 +8,70 @@ using Xunit;
 
 namespace PhotoSync.Tests
 {
+    /// <summary>The send job, from the scanner's device and album choice to the files on the phone stand-in.</summary>
     public class SendJobTests
     {
         [Fact]
         public void SendPutsEveryFileByteForByteIntoTheAlbumMadeInTheScanner()
         {
+            SendAndCheck(false, "Holiday", albums =>
+            {
+                // "Create new album" comes first and asks for a name.
+                CreateNewAlbum dialog = Opened<CreateNewAlbum>(() => albums.SelectedIndex = 0);
+                ProgramFixture.Ui(() =>
+                {
+                    TextBox albumName = dialog.Controls.OfType<TextBox>().Single();
+                    Assert.Equal("Trip", albumName.Text);   // the folder the last file came from
+                    albumName.Text = "Holiday";
+                    dialog.AcceptButton.PerformClick();
+                });
+            });
+        }
+
+        [Fact]
+        public void SendPutsEveryFileIntoThePhotoKitAlbumMadeInANewFolder()
+        {
+            SendAndCheck(true, "Rome", albums =>
+            {
+                // The current album comes first, then "Choose another album", which opens the tree.
+                PhotokitAlbumSelection picker = Opened<PhotokitAlbumSelection>(() => albums.SelectedIndex = 1);
+                TreeView tree = SendKit.Get<TreeView>(picker, "albumTree");
+                foreach (string button in new[] { "buttonAddFolder", "buttonAddAlbum" })
+                {
+                    CreateNewAlbumTitle dialog = Opened<CreateNewAlbumTitle>(() => SendKit.Get<Button>(picker, button).PerformClick());
+                    string title = button == "buttonAddFolder" ? "Trips" : "Rome";
+                    ProgramFixture.Ui(() =>
+                    {
+                        dialog.Controls.OfType<TextBox>().Single().Text = title;
+                        dialog.AcceptButton.PerformClick();
+                    });
+                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => tree.SelectedNode != null && tree.SelectedNode.Text == title)));
+                }
+                Assert.Equal("Trips", ProgramFixture.Ui(() => tree.SelectedNode.Parent.Text));
+                ProgramFixture.Ui(() => SendKit.Get<Button>(picker, "buttonOK").PerformClick());
+            });
+        }
+
+        /// <summary>
+        /// Sends three files and a folder to a phone found over Bonjour, into the album the given
+        /// step chooses, and checks that they arrive unchanged in that album's folder.
+        /// </summary>
+        private static void SendAndCheck(bool photokit, string album, Action<ComboBox> chooseAlbum)
+        {
             string dir = SendKit.NewFolder();
             string name = "Phone " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Phone phone = new Phone(SendKit.FreePort(), Path.Combine(dir, "phone"), false, name);
-            string[] files = { SendKit.NewFile(dir, "a.jpg"), SendKit.NewFile(dir, "b.png"), SendKit.NewFile(dir, "c.mov", 300000) };
-            SendKit.NewFile(dir, "Trip/d.jpg");
-            SendKit.NewFile(dir, "Trip/e.jpg");
+            Phone phone = new Phone(SendKit.FreePort(), Path.Combine(dir, "phone"), photokit, name);
+            List<string> sent = new List<string> { SendKit.NewFile(dir, "a.jpg"), SendKit.NewFile(dir, "b.png"), SendKit.NewFile(dir, "c.mov", 300000) };
+            string[] paths = sent.Concat(new[] { Path.Combine(dir, "Trip") }).ToArray();
+            sent.Add(SendKit.NewFile(dir, "Trip/d.jpg"));
+            sent.Add(SendKit.NewFile(dir, "Trip/e.jpg"));
             SendKit.SendSettings(1, false);
             phone.Start();
             try
             {
                 BonjourScanner scanner = ProgramFixture.Ui(() =>
                 {
-                    BonjourScanner form = new BonjourScanner(files.Concat(new[] { Path.Combine(dir, "Trip") }).ToArray(), false, null);
+                    BonjourScanner form = new BonjourScanner(paths, false, null);
                     form.Show();
                     return form;
                 });
@@ -38,31 +85,19 @@ namespace PhotoSync.Tests
 
                 // The first row, chosen by the grid itself, may be another device whose albums
                 // would land under whichever row is chosen when they come.
-                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<System.Collections.Generic.List<string>>(scanner, "retrieving").Count == 0), 30000));
-
-                // Choosing it lists its albums after "Create new album"; that entry asks for a name.
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<List<string>>(scanner, "retrieving").Count == 0), 30000));
                 ProgramFixture.Ui(() => grid.CurrentCell = row.Cells[0]);
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => albums.Visible && albums.Items.Count == 2)));
-                ProgramFixture.Main.BeginInvoke(new Action(() => albums.SelectedIndex = 0));
-                CreateNewAlbum dialog = null;
-                Assert.True(ProgramFixture.WaitFor(() => (dialog = ProgramFixture.Ui(() => Application.OpenForms.OfType<CreateNewAlbum>().FirstOrDefault())) != null));
-                ProgramFixture.Ui(() =>
-                {
-                    TextBox albumName = SendKit.Get<TextBox>(dialog, "textName");
-                    Assert.Equal("Trip", albumName.Text);   // the folder the last file came from
-                    albumName.Text = "Holiday";
-                    dialog.AcceptButton.PerformClick();
-                });
-                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => "Holiday".Equals(albums.Text))));
+                chooseAlbum(albums);
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => album.Equals(albums.Text))));
 
                 ProgramFixture.Ui(() => SendKit.Get<Button>(scanner, "buttonSend").PerformClick());
 
-                string album = Path.Combine(dir, "phone", "Holiday");
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !Application.OpenForms.OfType<TransferWindow>().Any() && !scanner.Visible), 30000));
-                string[] sent = files.Concat(Directory.GetFiles(Path.Combine(dir, "Trip"))).ToArray();
-                Assert.Equal(sent.Select(Path.GetFileName).OrderBy(f => f), Directory.GetFiles(album).Select(Path.GetFileName).OrderBy(f => f));
+                string folder = Path.Combine(dir, "phone", album);
+                Assert.Equal(sent.Select(Path.GetFileName).OrderBy(f => f), Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
                 foreach (string file in sent)
-                    Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(album, Path.GetFileName(file))));
+                    Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(folder, Path.GetFileName(file))));
                 Assert.Equal("[]", Properties.Settings.Default.uploadFiles);
             }
             finally
@@ -70,6 +105,15 @@ namespace PhotoSync.Tests
                 ProgramFixture.Ui(() => Application.OpenForms.OfType<BonjourScanner>().ToList().ForEach(f => SendKit.Get<Button>(f, "buttonCancel").PerformClick()));
                 phone.Stop();
             }
+        }
+
+        /// <summary>Runs a step that opens a modal dialog, and waits for the dialog.</summary>
+        private static T Opened<T>(Action step) where T : Form
+        {
+            ProgramFixture.Main.BeginInvoke(step);
+            T dialog = null;
+            Assert.True(ProgramFixture.WaitFor(() => (dialog = ProgramFixture.Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible))) != null));
+            return dialog;
         }
     }
 }
