@@ -35,9 +35,9 @@ namespace PhotoSync
             {
                 if (isManual())
                 {
-                    return DisplayName(manualDevice.system == null ? null : manualDevice.system.ToLower(), manualDevice.devicetype);
+                    return DeviceName(manualDevice.system == null ? null : manualDevice.system.ToLower(), manualDevice.devicetype);
                 }
-                return DisplayName(Txt("system"), Txt("device"));
+                return DeviceName(Txt("system"), Txt("device"));
             }
         }
 
@@ -47,7 +47,7 @@ namespace PhotoSync
             get { return isManual() ? null : Txt("os"); }
         }
 
-        private static string DisplayName(string system, string model)
+        private static string DeviceName(string system, string model)
         {
             switch (system)
             {
