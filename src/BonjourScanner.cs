@@ -225,10 +225,9 @@ namespace PhotoSync
                                 {
                                     p2Date = File.GetCreationTime(p2);
                                 }
-                                // The date is compared as a formatted string. "hh" is a 12-hour
-                                // clock, so 13:00 (formats as "01") sorts before 12:00 on the same
-                                // day.
-                                return (p1Date.ToString("yyyyMMddhhmmssffff").CompareTo(p2Date.ToString("yyyyMMddhhmmssffff")));
+                                // The date is compared as a formatted string, with the 24-hour
+                                // clock "HH" so afternoon files sort after morning ones.
+                                return (p1Date.ToString("yyyyMMddHHmmssffff").CompareTo(p2Date.ToString("yyyyMMddHHmmssffff")));
                             });
                             break;
                         }
@@ -255,9 +254,9 @@ namespace PhotoSync
                                 {
                                     p2Date = File.GetCreationTime(p2);
                                 }
-                                // Same 12-hour string comparison as the ascending case, with the
+                                // Same string comparison as the ascending case, with the
                                 // operands swapped.
-                                return (p2Date.ToString("yyyyMMddhhmmssffff").CompareTo(p1Date.ToString("yyyyMMddhhmmssffff")));
+                                return (p2Date.ToString("yyyyMMddHHmmssffff").CompareTo(p1Date.ToString("yyyyMMddHHmmssffff")));
                             });
                             break;
                         }
@@ -279,7 +278,8 @@ namespace PhotoSync
             this.gridView.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             this.gridView.RowHeadersVisible = false;
 
-            DataGridViewCellStyle s = new DataGridViewCellStyle();
+            // Starts from the grid's own style: Mono paints no cell whose style lacks font and colours.
+            DataGridViewCellStyle s = new DataGridViewCellStyle(this.gridView.DefaultCellStyle);
             s.SelectionBackColor = Color.DodgerBlue;
             s.SelectionForeColor = Color.White;
             this.gridView.DefaultCellStyle = s;
@@ -1119,9 +1119,10 @@ namespace PhotoSync
                     this.currentAlbumSelection = current.selectedAlbum;
                     if (this.albumlists[selectedDevice] != null)
                     {
-                        // Replaces item 0 so the "Change album selection" entry stays last.
-                        this.albumList.Items.RemoveAt(0);
-                        this.albumList.Items.Insert(0, this.currentAlbumSelection); 
+                        // Replaces item 0 in place so the "Change album selection" entry stays
+                        // last; removing the selected item would first raise this handler with
+                        // index -1.
+                        this.albumList.Items[0] = this.currentAlbumSelection;
                         this.albumList.SelectedIndex = 0;
                         this.albumList.Refresh();
                     }

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PhoneStandIn;
+using Xunit;
+
+namespace PhotoSync.Tests
+{
+    /// <summary>The send job, from the scanner's device and album choice to the files on the phone stand-in.</summary>
+    public class SendJobTests
+    {
+        [Fact]
+        public void SendPutsEveryFileByteForByteIntoTheAlbumMadeInTheScanner()
+        {
+            SendAndCheck(false, "Holiday", albums =>
+            {
+                // "Create new album" comes first and asks for a name.
+                CreateNewAlbum dialog = Opened<CreateNewAlbum>(() => albums.SelectedIndex = 0);
+                ProgramFixture.Ui(() =>
+                {
+                    TextBox albumName = dialog.Controls.OfType<TextBox>().Single();
+                    Assert.Equal("Trip", albumName.Text);   // the folder the last file came from
+                    albumName.Text = "Holiday";
+                    dialog.AcceptButton.PerformClick();
+                });
+            });
+        }
+
+        [Fact]
+        public void SendPutsEveryFileIntoThePhotoKitAlbumMadeInANewFolder()
+        {
+            SendAndCheck(true, "Rome", albums =>
+            {
+                // The current album comes first, then "Choose another album", which opens the tree.
+                PhotokitAlbumSelection picker = Opened<PhotokitAlbumSelection>(() => albums.SelectedIndex = 1);
+                TreeView tree = SendKit.Get<TreeView>(picker, "albumTree");
+                foreach (string button in new[] { "buttonAddFolder", "buttonAddAlbum" })
+                {
+                    CreateNewAlbumTitle dialog = Opened<CreateNewAlbumTitle>(() => SendKit.Get<Button>(picker, button).PerformClick());
+                    string title = button == "buttonAddFolder" ? "Trips" : "Rome";
+                    ProgramFixture.Ui(() =>
+                    {
+                        dialog.Controls.OfType<TextBox>().Single().Text = title;
+                        dialog.AcceptButton.PerformClick();
+                    });
+                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => tree.SelectedNode != null && tree.SelectedNode.Text == title)));
+                }
+                Assert.Equal("Trips", ProgramFixture.Ui(() => tree.SelectedNode.Parent.Text));
+                ProgramFixture.Ui(() => SendKit.Get<Button>(picker, "buttonOK").PerformClick());
+            });
+        }
+
+        /// <summary>
+        /// Sends three files and a folder to a phone found over Bonjour, into the album the given
+        /// step chooses, and checks that they arrive unchanged in that album's folder.
+        /// </summary>
+        private static void SendAndCheck(bool photokit, string album, Action<ComboBox> chooseAlbum)
+        {
+            string dir = SendKit.NewFolder();
+            string name = "Phone " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Phone phone = new Phone(SendKit.FreePort(), Path.Combine(dir, "phone"), photokit, name);
+            List<string> sent = new List<string> { SendKit.NewFile(dir, "a.jpg"), SendKit.NewFile(dir, "b.png"), SendKit.NewFile(dir, "c.mov", 300000) };
+            string[] paths = sent.Concat(new[] { Path.Combine(dir, "Trip") }).ToArray();
+            sent.Add(SendKit.NewFile(dir, "Trip/d.jpg"));
+            sent.Add(SendKit.NewFile(dir, "Trip/e.jpg"));
+            SendKit.SendSettings(1, false);
+            phone.Start();
+            try
+            {
+                BonjourScanner scanner = ProgramFixture.Ui(() =>
+                {
+                    BonjourScanner form = new BonjourScanner(paths, false, null);
+                    form.Show();
+                    return form;
+                });
+                DataGridView grid = SendKit.Get<DataGridView>(scanner, "gridView");
+                ComboBox albums = SendKit.Get<ComboBox>(scanner, "albumList");
+
+                // The phone is found over Bonjour and listed with its model.
+                DataGridViewRow row = null;
+                Assert.True(ProgramFixture.WaitFor(() => (row = ProgramFixture.Ui(() => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => name.Equals(r.Cells[0].Value)))) != null, 20000));
+                Assert.Equal("iPhone", ProgramFixture.Ui(() => row.Cells[1].Value));
+
+                // The first row, chosen by the grid itself, may be another device whose albums
+                // would land under whichever row is chosen when they come.
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<List<string>>(scanner, "retrieving").Count == 0), 30000));
+                ProgramFixture.Ui(() => grid.CurrentCell = row.Cells[0]);
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => albums.Visible && albums.Items.Count == 2)));
+                chooseAlbum(albums);
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => album.Equals(albums.Text))));
+
+                ProgramFixture.Ui(() => SendKit.Get<Button>(scanner, "buttonSend").PerformClick());
+
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !Application.OpenForms.OfType<TransferWindow>().Any() && !scanner.Visible), 30000));
+                string folder = Path.Combine(dir, "phone", album);
+                Assert.Equal(sent.Select(Path.GetFileName).OrderBy(f => f), Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
+                foreach (string file in sent)
+                    Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(folder, Path.GetFileName(file))));
+                Assert.Equal("[]", Properties.Settings.Default.uploadFiles);
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => Application.OpenForms.OfType<BonjourScanner>().ToList().ForEach(f => SendKit.Get<Button>(f, "buttonCancel").PerformClick()));
+                phone.Stop();
+            }
+        }
+
+        /// <summary>Runs a step that opens a modal dialog, and waits for the dialog.</summary>
+        private static T Opened<T>(Action step) where T : Form
+        {
+            ProgramFixture.Main.BeginInvoke(step);
+            T dialog = null;
+            Assert.True(ProgramFixture.WaitFor(() => (dialog = ProgramFixture.Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible))) != null));
+            return dialog;
+        }
+    }
+}
