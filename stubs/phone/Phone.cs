@@ -50,6 +50,11 @@ namespace PhoneStandIn
         {
             listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            // Autotransfer falls back to the host name that Bonjour gives: answer to it too, where
+            // it stays on this machine.
+            listener.Prefixes.Add("http://localhost:" + port + "/");
+            if (Dns.GetHostAddresses(Environment.MachineName).All(IPAddress.IsLoopback))
+                listener.Prefixes.Add("http://" + Environment.MachineName + ":" + port + "/");
             listener.Start();
             Thread thread = new Thread(Serve) { IsBackground = true };
             thread.Start();
