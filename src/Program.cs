@@ -54,6 +54,10 @@ namespace PhotoSync
             else if (Array.IndexOf(args, "-openSettingsOnStartup") >= 0)
                 main.openOnStartup = 2;
 
+            // Mono runs the tray icon's finalizer at exit, where it can wait a long time on the X
+            // server; disposed here, the icon has no finalizer left to run.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => main.trayIcon.Dispose();
+
             instance.ArgumentsReceived += (sender, e) =>
                 main.BeginInvoke(new Action(() => main.sendFiles(e.Args)));
             instance.Listen();
