@@ -26,6 +26,7 @@ namespace PhotoSync
 
             // Rebuilds the list whenever any local address changes while the form exists.
             System.Net.NetworkInformation.NetworkChange.NetworkAddressChanged += new System.Net.NetworkInformation.NetworkAddressChangedEventHandler(AddressChangedCallback);
+            this.FormClosed += (sender, e) => System.Net.NetworkInformation.NetworkChange.NetworkAddressChanged -= AddressChangedCallback;
         }
 
         /// <summary>

@@ -73,6 +73,7 @@ namespace PhotoSync {
         /// </summary>
         private void DragDropForm_DragDrop(object sender, DragEventArgs e) {
             e.Effect = DragDropEffects.None;
+            files = null; // a drop that yields no files sends nothing
             if (e.Data.GetDataPresent(DataFormats.Text)) {
                 //got url or another file (mostly jpg)
                 try {

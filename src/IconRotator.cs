@@ -32,11 +32,14 @@ namespace PhotoSync {
         }
 
         private void setIconAtPosition(int position) {
-            try {
-                // If the resource lookup or the icon assignment throws, the current icon is kept.
-                this.trayIcon.Icon = (Icon)global::PhotoSync.Properties.Resources.ResourceManager.GetObject("animate_" + iconPosition);
-            } catch (Exception) {
-            }
+            // The tray paints on the UI thread, so the icon is set there.
+            PhotoSync.Instance.BeginInvoke(new MethodInvoker(() => {
+                try {
+                    // If the resource lookup or the icon assignment throws, the current icon is kept.
+                    this.trayIcon.Icon = (Icon)global::PhotoSync.Properties.Resources.ResourceManager.GetObject("animate_" + iconPosition);
+                } catch (Exception) {
+                }
+            }));
         }
 
         private void increaseIconPosition() {

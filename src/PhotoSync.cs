@@ -1897,7 +1897,7 @@ namespace PhotoSync
 		private void RemoveContextMenu()
 		{
 			// remove stuff from the context menu, elevate if running as non-admin user
-			if (!Util.IsUserAnAdmin()) {
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT && !Util.IsUserAnAdmin()) { // shell32 exists only on Windows
 				if(log.IsInfoEnabled)
 					log.Info("User is not an admin ... elevating");
 				
@@ -1925,7 +1925,7 @@ namespace PhotoSync
 		private void AddContextMenu()
 		{
 			// add stuff to the context menu, elevate if running as non-admin user
-			if (!Util.IsUserAnAdmin()) {
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT && !Util.IsUserAnAdmin()) { // shell32 exists only on Windows
 				if(log.IsInfoEnabled)
 					log.Info("User is not an admin ... elevating");
 				
@@ -2057,6 +2057,9 @@ namespace PhotoSync
 			
 			startBonjourServiceFinder();
 			
+			// Files left from the last run are offered before the start-up send saves its own.
+			checkResume();
+			
 			if(initialArgs != null)
 			{
 				sendFiles(initialArgs);
@@ -2068,8 +2071,6 @@ namespace PhotoSync
 			{
 				this.Hide();
 			}
-			
-			checkResume();
 			
 			if(workerObject == null)
 				startWorker();
@@ -2137,6 +2138,8 @@ namespace PhotoSync
 				f.Add(g);
 			}
 			
+			receiveFoldersGridView.CancelEdit(); // an edit still open, such as a refused empty title, would throw on the new list
+			receiveFoldersGridView.CurrentCell = null;
 			receiveFoldersDataSourceBindingSource.Position = 0; // Mono throws when it lies past the new list
 			receiveFoldersDataSourceBindingSource.DataSource = f;
 			if (((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Count < 2) {
@@ -2823,6 +2826,12 @@ namespace PhotoSync
 		
 		public void showDragDropForm()
 		{
+			// One area at a time: an open one is brought to the front.
+			if (ddform != null && !ddform.IsDisposed)
+			{
+				ddform.Activate();
+				return;
+			}
 			ddform = new DragDropForm(this);
 			
 			try
@@ -2977,6 +2986,7 @@ namespace PhotoSync
 				
 				this.initDefaultValues();
 				
+				this.closingAllowed = true;
 				Application.Restart();
 			}
 		}

@@ -400,7 +400,7 @@ namespace PhotoSync {
 			stopRotator(request);
 			PhotoSync.Instance.isTransferring = true;
 			if (Settings.Default.showBalloonTips) {
-				container.trayIcon.ShowBalloonTip(1000, Strings.Application, Strings.transferringStarting, ToolTipIcon.Info);
+				PhotoSync.Instance.BeginInvoke(new MethodInvoker(() => container.trayIcon.ShowBalloonTip(1000, Strings.Application, Strings.transferringStarting, ToolTipIcon.Info)));
 			}
 			rotator = new IconRotator(trayIcon);
 			rotatorThread = new System.Threading.Thread(new System.Threading.ThreadStart(rotator.DoWork));
@@ -417,23 +417,25 @@ namespace PhotoSync {
 			// Without a running rotator no balloon is shown, even on error.
 			if (rotator != null) {
 				if (isError) {
-					container.trayIcon.ShowBalloonTip(0, Strings.errorPhotoSync, Strings.transferringEnding, ToolTipIcon.Error);
+					PhotoSync.Instance.BeginInvoke(new MethodInvoker(() => container.trayIcon.ShowBalloonTip(0, Strings.errorPhotoSync, Strings.transferringEnding, ToolTipIcon.Error)));
 				}
 				else if (Settings.Default.showBalloonTips) {
-					container.trayIcon.ShowBalloonTip(1000, Strings.Application, Strings.transferringEnding, ToolTipIcon.Info);
+					PhotoSync.Instance.BeginInvoke(new MethodInvoker(() => container.trayIcon.ShowBalloonTip(1000, Strings.Application, Strings.transferringEnding, ToolTipIcon.Info)));
 				}
 
 				rotator.RotateStop();
 				while (rotatorThread.IsAlive);
 				rotator = null;
 				rotatorThread = null;
-				try {
-					trayIcon.Icon = global::PhotoSync.Properties.Resources.animate_3;
-				} catch (Exception exc) {
-					if (log.IsErrorEnabled) {
-						log.Error("Cannot set tray icon: " + exc.Message);
+				PhotoSync.Instance.BeginInvoke(new MethodInvoker(() => {
+					try {
+						trayIcon.Icon = global::PhotoSync.Properties.Resources.animate_3;
+					} catch (Exception exc) {
+						if (log.IsErrorEnabled) {
+							log.Error("Cannot set tray icon: " + exc.Message);
+						}
 					}
-				}
+				}));
 			}
 		}
 

@@ -54,15 +54,16 @@ namespace AppLimit.NetSparkle
         public Image ApplicationIcon { get; set; }
 
         /// <summary>
-        /// Checks on a background thread, first at once when doInitialCheck is set, then every 24
-        /// hours; a newer version is told of on the thread that created the Sparkle. Failures are
-        /// written to stderr and the loop goes on.
+        /// Checks on a background thread, first at once only when forceInitialCheck is set (an
+        /// initial check that is not forced is left to the program's own start-up option), then
+        /// every 24 hours; a newer version is told of on the thread that created the Sparkle.
+        /// Failures are written to stderr and the loop goes on.
         /// </summary>
         public void StartLoop(bool doInitialCheck, bool forceInitialCheck)
         {
             Thread loop = new Thread(() =>
             {
-                bool check = doInitialCheck || forceInitialCheck;
+                bool check = forceInitialCheck;
                 while (true)
                 {
                     if (check)
