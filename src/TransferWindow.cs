@@ -577,7 +577,7 @@ namespace PhotoSync
 				}
 				if (Properties.Settings.Default.resizeImages > 0)
 				{
-					string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), PhotoSync.getTemporaryFilename());
+					string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Path.ChangeExtension(PhotoSync.getTemporaryFilename(), Path.GetExtension(filepath)));
 					if (ResizeImage(filepath, tempFile, Properties.Settings.Default.resizeImages))
 					{
 						isTempfile = true;

@@ -106,6 +106,31 @@ namespace PhotoSync.Tests
             }
         }
 
+        /// <summary>With resizing on, a photo within the size that lies in the temporary folder is sent and kept.</summary>
+        [Fact]
+        public void ResizingSendsAndKeepsASmallPhotoInTheTemporaryFolder()
+        {
+            string photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
+            using (Bitmap bitmap = new Bitmap(400, 300))
+                bitmap.Save(photo, ImageFormat.Jpeg);
+            byte[] bytes = File.ReadAllBytes(photo);
+            SendKit.SendSettings(5, true);
+            Properties.Settings.Default.resizeImages = 4;
+            using (AnsweringDevice device = new AnsweringDevice(200, "<html><body><div>OK</div>\n<div>0</div></body></html>"))
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    TransferWindow window = new TransferWindow(new List<string> { photo }, "127.0.0.1:" + device.Port, "Device", null, null, -1);
+                    window.Show();
+                    window.beginWithUpload();
+                });
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !Application.OpenForms.OfType<TransferWindow>().Any()), 20000));
+
+                Assert.Equal(1, device.Uploads);
+                Assert.Equal(bytes, File.ReadAllBytes(photo));
+            }
+        }
+
         [Fact]
         public void AResizedJpegKeepsTheOriginalsExif()
         {

@@ -1,4 +1,6 @@
+using System;
 using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
@@ -33,6 +35,29 @@ namespace PhotoSync.Tests
             RunMain("-shellExtension", "0");
             foreach (string name in Keys)
                 Assert.Null(Registry.ClassesRoot.OpenSubKey(name));
+        }
+
+        /// <summary>The settings window's option writes the same entries on OK, and removes them unticked.</summary>
+        [Fact]
+        public void SettingsOptionWritesAndRemovesEntries()
+        {
+            foreach (bool ticked in new[] { true, false })
+            {
+                Properties.Settings.Default.shellExtension = !ticked;
+                Properties.Settings.Default.Save();
+                ProgramFixture.Ui(() =>
+                {
+                    ProgramFixture.Main.loadFormValuesFromDefaults();
+                    ((CheckBox)ProgramFixture.Main.Controls.Find("shellExtension", true)[0]).Checked = ticked;
+                    typeof(PhotoSync).GetMethod("buttonOK_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(ProgramFixture.Main, new object[] { null, EventArgs.Empty });
+                });
+                Properties.Settings.Default.Reload();
+                Assert.Equal(ticked, Properties.Settings.Default.shellExtension);
+                foreach (string name in Keys)
+                    using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(name))
+                        Assert.Equal(ticked ? Strings.sendToPhotoSync : null, key == null ? null : key.GetValue(""));
+            }
         }
     }
 }

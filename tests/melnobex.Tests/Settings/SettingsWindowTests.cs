@@ -171,6 +171,29 @@ namespace PhotoSync.Tests
             Assert.Equal(new[] { false, false, true }, Properties.Settings.Default.receiveDirectories.Select(f => f.active));
         }
 
+        /// <summary>
+        /// An empty title is refused and keeps its editor open; the window still opens again after
+        /// Cancel, with the saved titles.
+        /// </summary>
+        [Fact]
+        public void TheWindowOpensAgainAfterARefusedEmptyTitle()
+        {
+            SaveFolders(2, 0);
+            ProgramFixture.Ui(() =>
+            {
+                Click("menuItemSettings_Click");
+                Control<TabControl>("tabControl").SelectedTab = Control<TabPage>("receive");
+                DataGridView grid = Select(1);
+                Click("buttonEditTitle_Click");
+                grid.EditingControl.Text = "";
+                Assert.False(grid.EndEdit());
+                Click("buttonCancel_Click");
+                Click("menuItemSettings_Click");
+                Assert.Equal(new[] { "f0", "f1" }, Edited().Select(f => f.title));
+                Click("buttonCancel_Click");
+            });
+        }
+
         /// <summary>OK with autotransfer switched off stops the timer that runs for it.</summary>
         [Fact]
         public void OkStopsTheAutotransferTimer()
