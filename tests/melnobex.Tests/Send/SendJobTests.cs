@@ -78,15 +78,17 @@ namespace PhotoSync.Tests
                 DataGridView grid = SendKit.Get<DataGridView>(scanner, "gridView");
                 ComboBox albums = SendKit.Get<ComboBox>(scanner, "albumList");
 
-                // The phone is found over Bonjour and listed with its model.
-                DataGridViewRow row = null;
-                Assert.True(ProgramFixture.WaitFor(() => (row = ProgramFixture.Ui(() => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => name.Equals(r.Cells[0].Value)))) != null, 20000));
-                Assert.Equal("iPhone", ProgramFixture.Ui(() => row.Cells[1].Value));
+                // The phone is found over Bonjour and listed with its model. Each device found
+                // rebuilds the rows, so the phone's row is looked up anew each time.
+                Func<DataGridViewRow> row = () => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => name.Equals(r.Cells[0].Value));
+                object model = null;
+                Assert.True(ProgramFixture.WaitFor(() => (model = ProgramFixture.Ui(() => row() == null ? null : row().Cells[1].Value)) != null, 20000));
+                Assert.Equal("iPhone", model);
 
                 // The first row, chosen by the grid itself, may be another device whose albums
                 // would land under whichever row is chosen when they come.
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<List<string>>(scanner, "retrieving").Count == 0), 30000));
-                ProgramFixture.Ui(() => grid.CurrentCell = row.Cells[0]);
+                ProgramFixture.Ui(() => grid.CurrentCell = row().Cells[0]);
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => albums.Visible && albums.Items.Count == 2)));
                 chooseAlbum(albums);
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => album.Equals(albums.Text))));
