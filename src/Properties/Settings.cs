@@ -210,7 +210,7 @@ namespace PhotoSync.Properties {
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool loadOnStartup {
             get {
                 return ((bool)(this["loadOnStartup"]));

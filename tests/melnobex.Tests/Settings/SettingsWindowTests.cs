@@ -64,6 +64,8 @@ namespace PhotoSync.Tests
             Properties.Settings.Default.resizeImages = 0;
             Properties.Settings.Default.machineName = "before";
             Properties.Settings.Default.Save();
+            // A first start registers the start at log-on; the options saved here say it is off.
+            AutostartHelper.UnSetAutoStart("melnobex", false);
 
             ProgramFixture.Ui(() =>
             {
@@ -128,6 +130,25 @@ namespace PhotoSync.Tests
                 Assert.False(grid.Columns[3].Visible);
                 Click("buttonCancel_Click");
             });
+        }
+
+        /// <summary>
+        /// The defaults, as a first start or Reset (less its question and restart) apply them,
+        /// register the start at log-on, and the window shows the option ticked.
+        /// </summary>
+        [Fact]
+        public void TheDefaultsRegisterTheStartAtLogOn()
+        {
+            AutostartHelper.UnSetAutoStart("melnobex", false);
+            ProgramFixture.Ui(() =>
+            {
+                Properties.Settings.Default.Reset();
+                Properties.Settings.Default.Reload();
+                typeof(PhotoSync).GetMethod("initDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ProgramFixture.Main, null);
+                ProgramFixture.Main.loadFormValuesFromDefaults();
+                Assert.True(Control<CheckBox>("loadOnStartup").Checked);
+            });
+            Assert.True(AutostartHelper.IsAutoStartEnabled("melnobex", Application.ExecutablePath));
         }
 
         /// <summary>
