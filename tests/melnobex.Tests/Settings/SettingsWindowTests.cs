@@ -145,6 +145,9 @@ namespace PhotoSync.Tests
                 Properties.Settings.Default.Reset();
                 Properties.Settings.Default.Reload();
                 typeof(PhotoSync).GetMethod("initDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ProgramFixture.Main, null);
+                // The restarted program's Load ends the first run, as later tests expect.
+                Properties.Settings.Default.firstRun = false;
+                Properties.Settings.Default.Save();
                 ProgramFixture.Main.loadFormValuesFromDefaults();
                 Assert.True(Control<CheckBox>("loadOnStartup").Checked);
             });
