@@ -655,9 +655,9 @@ namespace PhotoSync {
 			string selectedPath=null;
 			Thread t = new Thread(() => {
 				FolderBrowserDialog dlg = new FolderBrowserDialog();
-				// Throws NullReferenceException when nameofpath is null, which the startTransfer
-				// loop can pass.
-				if (nameofpath.Length > 0) {
+				// A folder with no path set, which the startTransfer loop can pass, gets the
+				// general description.
+				if (!string.IsNullOrEmpty(nameofpath)) {
 					dlg.Description = string.Format(Strings.noFolderChooseNew, nameofpath);
 				} else {
 					dlg.Description = Strings.chooseNewSavePath;

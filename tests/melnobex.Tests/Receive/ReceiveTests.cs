@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -170,6 +171,22 @@ namespace PhotoSync.Tests
             byte[] photo = Data(1000, 6);
             Assert.StartsWith("HTTP/1.1 200 OK", Upload("IMG.JPG", photo));
             Assert.Equal(photo, File.ReadAllBytes(Path.Combine(active, "IMG.JPG")));
+        }
+
+        /// <summary>An active folder with no path set asks for a folder; Cancel ends the transfer.</summary>
+        [Fact]
+        public void AnActiveFolderWithNoPathAsksForAFolder()
+        {
+            Properties.Settings.Default.receiveDirectories[0].path = null;
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                Write(client.GetStream(), "PUT /startTransfer HTTP/1.1\r\nx-session: s1\r\nContent-Length: 0\r\n\r\n");
+                Form dialog = null;
+                Assert.True(ProgramFixture.WaitFor(() => (dialog = ProgramFixture.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(
+                    f => f.Controls.Cast<Control>().Any(c => c.Text == Strings.chooseNewSavePath)))) != null), "no folder dialog");
+                dialog.Invoke(new Action(dialog.Close));
+                Assert.True(ProgramFixture.WaitFor(() => !main.isTransferring), "the transfer did not end");
+            }
         }
 
         string Start(params string[] headers)
