@@ -11,14 +11,20 @@ namespace PhotoSync
         /// Auto charset lets the marshaller choose the ANSI or Unicode entry point to match the
         /// string type.
         /// </summary>
-        [System.Runtime.InteropServices.DllImport("Kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [System.Runtime.InteropServices.DllImport("Kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
         private static extern uint FormatMessage(
             uint dwFlags, IntPtr lpSource,
-            uint dwMessageId, uint dwLanguageId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPTStr)] ref string lpBuffer,
+            uint dwMessageId, uint dwLanguageId, ref IntPtr lpBuffer,
             int nSize, IntPtr[] Arguments);
 
         [System.Runtime.InteropServices.DllImport("Kernel32.dll")]
-        internal static extern uint GetLastError();
+        private static extern IntPtr LocalFree(IntPtr hMem);
+
+        /// <summary>The error kept from the last import with SetLastError, which the runtime's calls leave alone.</summary>
+        internal static uint GetLastError()
+        {
+            return (uint)System.Runtime.InteropServices.Marshal.GetLastWin32Error();
+        }
 
         internal static string GetErrorMessage(uint errorCode)
         {
@@ -32,7 +38,9 @@ namespace PhotoSync
             uint dwMessageId = errorCode;
             // Zero lets Windows pick the message language from its own default search order.
             uint dwLanguageId = 0;
-            string outputBuffer = "";
+            // With FORMAT_MESSAGE_ALLOCATE_BUFFER the system allocates the text with LocalAlloc
+            // and returns its address, which LocalFree releases once the text is copied.
+            IntPtr outputBuffer = IntPtr.Zero;
             uint size = FormatMessage(
               (uint)dwFlags,
               IntPtr.Zero,
@@ -41,8 +49,9 @@ namespace PhotoSync
               ref outputBuffer,
               512,
               null);
-            
-            return outputBuffer.ToString();
+            string message = System.Runtime.InteropServices.Marshal.PtrToStringAuto(outputBuffer);
+            LocalFree(outputBuffer);
+            return message;
         }
     }
 }
