@@ -2401,7 +2401,7 @@ namespace PhotoSync
 			if(workerObject != null)
 			{
 				// if openAfterTransfer has changed update listeners
-				workerObject.setOpenAfterTransfer(Properties.Settings.Default.openAfterTransfer);
+				workerObject.setOpenAfterTransfer(openAfterTransfer.Checked);
 			}
 			
 			// general settings
