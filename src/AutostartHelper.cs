@@ -22,8 +22,8 @@ namespace PhotoSync
             if (global) {
                 try
                 {
-                    RegistryKey key = Registry.LocalMachine.CreateSubKey(RUN_LOCATION);
-                    key.SetValue(keyName, assemblyLocation);
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RUN_LOCATION))
+                        key.SetValue(keyName, assemblyLocation);
                 }
                 catch (Exception ex)
                 {
@@ -37,8 +37,8 @@ namespace PhotoSync
             {
                 try
                 {
-                    RegistryKey key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-                    key.SetValue(keyName, assemblyLocation);
+                    using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                        key.SetValue(keyName, assemblyLocation);
 
                 }
                 catch (Exception ex)
@@ -72,6 +72,7 @@ namespace PhotoSync
                 return false;
             }
             string value = (string)key.GetValue(keyName);
+            key.Close();
             if (value == null)
             { 
                 return false;
@@ -90,9 +91,9 @@ namespace PhotoSync
             {
                 try
                 {
-                    RegistryKey key = Registry.LocalMachine.CreateSubKey(RUN_LOCATION);
-                    if (key.GetValue(keyName) != null)
-                        key.DeleteValue(keyName);
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RUN_LOCATION))
+                        if (key.GetValue(keyName) != null)
+                            key.DeleteValue(keyName);
 
                 }
                 catch (Exception ex)
@@ -107,9 +108,9 @@ namespace PhotoSync
             {
                 try
                 {
-                    RegistryKey key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-                    if (key.GetValue(keyName) != null)
-                        key.DeleteValue(keyName);
+                    using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                        if (key.GetValue(keyName) != null)
+                            key.DeleteValue(keyName);
 
                 }
                 catch (Exception ex)
