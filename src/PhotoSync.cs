@@ -1680,13 +1680,14 @@ namespace PhotoSync
 			
 			// The TXT record carries "system" = "win" and, when present, "device" = the machine
 			// GUID from the registry. It is set only when the Cryptography key can be opened.
-			if (Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography") != null)
+			RegistryKey cryptography = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography");
+			if (cryptography != null)
 			{
 				Hashtable records = new Hashtable();
 					
-				if(Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography").GetValue("MachineGuid") != null)
+				if(cryptography.GetValue("MachineGuid") != null)
 				{
-					uuid = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography").GetValue("MachineGuid").ToString();
+					uuid = cryptography.GetValue("MachineGuid").ToString();
 					
 					records.Add ("device", uuid);
 				}
@@ -1694,6 +1695,7 @@ namespace PhotoSync
 				records.Add("system", "win");
 					
 				service.TXTRecordData = NetService.DataFromTXTRecordDictionary(records);
+				cryptography.Close();
 			}
 			
 			trayIcon.Icon = Properties.Resources.animate_3;
