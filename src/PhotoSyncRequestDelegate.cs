@@ -160,11 +160,11 @@ namespace PhotoSync {
 			}
 
 			public void OnEnd() {
-				// Each segment is decoded on its own, so a multi-byte UTF-8 character split across
-				// two segments decodes incorrectly.
-				string bodyStr = buffer
-					.Select(segment => Encoding.UTF8.GetString(segment.Array, segment.Offset, segment.Count))
-					.Aggregate(string.Empty, (result, next) => result + next);
+				// The segments are joined before decoding, so a multi-byte UTF-8 character split
+				// across two segments stays whole.
+				string bodyStr = Encoding.UTF8.GetString(buffer
+					.SelectMany(segment => segment)
+					.ToArray());
 				resultCallback(bodyStr);
 			}
 
@@ -1310,10 +1310,8 @@ namespace PhotoSync {
 														fileInfo.LastWriteTime = creationDateOnFile;
 													} else {
 														// Without useRecordingDate, the last write time is
-														// set to DateTime.MinValue. Windows may reject that
-														// value, and the catch below then logs it at info
-														// level.
-														fileInfo.LastWriteTime = DateTime.MinValue;
+														// the time of receipt.
+														fileInfo.LastWriteTime = DateTime.Now;
 													}
 												}
 											} else if (header.ToLower().Equals("x-nocount")) {
