@@ -56,6 +56,12 @@ namespace PhotoSync
 
             InitializeComponent();
             albumlists = new Dictionary<string, List<AlbumData>>();
+            // Setting SelectedIndex below raises modeSelection_SelectedIndexChanged, which needs
+            // list, devices and the grid's binding.
+            this.list = new List<DeviceData>();
+            this.source.DataSource = this.list;
+            this.gridView.DataSource = source;
+            this.devices = new Hashtable();
 
             modeSelection.Items.Add(Strings.Automatic);
             modeSelection.Items.Add(Strings.Manual);
@@ -213,7 +219,7 @@ namespace PhotoSync
                                 }
                                 catch (Exception e)
                                 {
-                                    p1Date = File.GetCreationTime(p1);
+                                    p1Date = DateTime.MinValue;
                                 }
 
                                 DateTime p2Date;
@@ -223,7 +229,7 @@ namespace PhotoSync
                                 }
                                 catch (Exception e)
                                 {
-                                    p2Date = File.GetCreationTime(p2);
+                                    p2Date = DateTime.MinValue;
                                 }
                                 // The date is compared as a formatted string, with the 24-hour
                                 // clock "HH" so afternoon files sort after morning ones.
@@ -242,7 +248,7 @@ namespace PhotoSync
                                 }
                                 catch (Exception e)
                                 {
-                                    p1Date = File.GetCreationTime(p1);
+                                    p1Date = DateTime.MinValue;
                                 }
 
                                 DateTime p2Date;
@@ -252,7 +258,7 @@ namespace PhotoSync
                                 }
                                 catch (Exception e)
                                 {
-                                    p2Date = File.GetCreationTime(p2);
+                                    p2Date = DateTime.MinValue;
                                 }
                                 // Same string comparison as the ascending case, with the
                                 // operands swapped.
@@ -729,10 +735,9 @@ namespace PhotoSync
                 log.Debug("resolved service " + service.Name + " with data " + data.Device);
             }
 
-            if ((data.Device.Equals("Windows") == false) && (data.Device.Equals("Mac") == false))
+            // A name already listed, for example by a manual probe, is not listed again.
+            if ((data.Device.Equals("Windows") == false) && (data.Device.Equals("Mac") == false) && (this.devices.ContainsKey(service.Name) == false))
             {
-                // Hashtable.Add throws if the name is already present, for example when a manual
-                // probe already added the same name.
                 this.devices.Add(service.Name, data);
                 this.list.Add(new DeviceData() { name = service.Name, device = data.Device });
                 this.source.ResetBindings(true);
@@ -945,6 +950,7 @@ namespace PhotoSync
                         if (albumlists.ContainsKey(selectedDevice) == false)
                         {
                             string deviceAddress = deviceAddressFromServiceData(data);
+                            string device = this.selectedDevice;
                             // check if the device is currently scanned
                             if (retrieving.Contains(deviceAddress) == false)
                             {
@@ -968,15 +974,15 @@ namespace PhotoSync
                                             List<AlbumData> result = (List<AlbumData>)args.Result;
                                             if (result != null)
                                             {
-                                                // Stored under the current selection when the fetch
-                                                // completes. If the user picked another row
-                                                // meanwhile, the list goes under that row's name.
-                                                // Dictionary.Add throws if the key exists; that
-                                                // error is not caught here.
-                                                albumlists.Add(this.selectedDevice, result);
+                                                // Stored under the row the fetch was started for;
+                                                // shown only if that row is still selected.
+                                                albumlists.Add(device, result);
 
-                                                ShowDropDownList(true);
-                                                showAlbumListForSelectedDevice();
+                                                if (device == this.selectedDevice)
+                                                {
+                                                    ShowDropDownList(true);
+                                                    showAlbumListForSelectedDevice();
+                                                }
                                             }
                                         }
                                     } 
@@ -1432,6 +1438,10 @@ namespace PhotoSync
                     }
                     catch (Exception)
                     {
+                        // A reply that is not an alive answer counts as no device found.
+                        this.labelDeviceStatus.Text = Strings.ipNotFound;
+                        this.labelDeviceStatus.ForeColor = Color.Red;
+                        return;
                     }
 
                     // request list of albums from manual IP-address device
