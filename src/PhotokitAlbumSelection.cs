@@ -139,11 +139,12 @@ namespace PhotoSync
         private List<AlbumData> retrieveFolderListForNode(AlbumData node)                                                      
         {
             List<AlbumData> result = new List<AlbumData>();
+            WebRequest request = null;
 
             try
             {
                 // node is dereferenced here, so the null check below never guards this call.
-                WebRequest request = WebRequest.Create("http://" + node.address + "/albumListPhotoKit");
+                request = WebRequest.Create("http://" + node.address + "/albumListPhotoKit");
                 request.Method = "PUT";
                 request.Timeout = 20000;                
                 if (node != null)
@@ -196,6 +197,11 @@ namespace PhotoSync
                 if (log.IsErrorEnabled)
                 {
                     log.Error("Error retrieving albums from iOS device: " + e.Message);
+                }
+                // Releases the request stream, response and connection left open by the error.
+                if (request != null)
+                {
+                    request.Abort();
                 }
             }
 
@@ -255,7 +261,6 @@ namespace PhotoSync
                     string uuid = sr.ReadToEnd();
                     sr.Close();
                     responseStream.Close();
-                    response.Close();
 
                     // Any reply other than a non-empty body with 200 OK leaves the id empty. A
                     // thrown exception leaves Result null.
@@ -267,6 +272,7 @@ namespace PhotoSync
                     {
                         args.Result = "";
                     }
+                    response.Close();
                 }
                 catch (Exception e)
                 {
@@ -280,8 +286,12 @@ namespace PhotoSync
             bw.RunWorkerCompleted += (object sn, RunWorkerCompletedEventArgs args) =>
             {
                 busySpinner.Visible = false;
-                // The node below is added even if creation failed, with an empty or null id.
+                // A failed creation, with an empty or null id, adds no node.
                 string uuid = (string)args.Result;
+                if (string.IsNullOrEmpty(uuid))
+                {
+                    return;
+                }
 
                 TreeNode node = null;
                 if (!isAlbum)
@@ -357,9 +367,9 @@ namespace PhotoSync
 
         private void albumTree_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            // Select is enabled only for albums, which keeps buttonOK_Click from reading a folder
-            // or an empty selection.
-            if (((AlbumData)albumTree.SelectedNode.Tag).type.Equals("album"))
+            // Select is enabled only for albums, which keeps buttonOK_Click from reading a folder,
+            // the loading placeholder (which has no Tag) or an empty selection.
+            if (albumTree.SelectedNode.Tag != null && ((AlbumData)albumTree.SelectedNode.Tag).type.Equals("album"))
             {
                 buttonOK.Enabled = true;
             }
