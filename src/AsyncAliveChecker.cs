@@ -34,6 +34,7 @@ namespace PhotoSync
 
         public void startCheck(Action<Exception> onComplete)
         {
+            WebResponse response = null;
             try
             {
                 // The service answers GET requests with a JSON object
@@ -42,7 +43,7 @@ namespace PhotoSync
                 // The 2 s limit applies to GetResponse.
                 request.Timeout = 2000; // 2 seconds
 
-                WebResponse response = request.GetResponse();
+                response = request.GetResponse();
                 Stream dataStream = response.GetResponseStream();
 
                 StreamReader reader = new StreamReader(dataStream);
@@ -69,6 +70,9 @@ namespace PhotoSync
                 {
                     log.Error(ex1.Message);
                 }
+                // Releases the response, its stream and the connection left open by the error.
+                if (response != null)
+                    response.Close();
                 onComplete(ex1);
             }
         }
