@@ -52,6 +52,101 @@ namespace PhotoSync.Tests
             });
         }
 
+        [Fact]
+        public void ThePickerTakesTheLoadingNodeForNoAlbumAndAddsNoAlbumTheDeviceDidNotMake()
+        {
+            AlbumData folder = new AlbumData { id = "f", name = "Trips", type = "folder", address = "127.0.0.1:" + SendKit.FreePort() };
+            PhotokitAlbumSelection picker = ProgramFixture.Ui(() => new PhotokitAlbumSelection(new List<AlbumData> { folder }, ""));
+            TreeView tree = SendKit.Get<TreeView>(picker, "albumTree");
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    picker.Show();
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    Assert.False(SendKit.Get<Button>(picker, "buttonOK").Enabled);
+                    tree.SelectedNode = tree.Nodes[0];
+                });
+                // Nothing answers at the folder's address, so the album is not made.
+                CreateNewAlbumTitle dialog = Opened<CreateNewAlbumTitle>(() => SendKit.Get<Button>(picker, "buttonAddAlbum").PerformClick());
+                ProgramFixture.Ui(() =>
+                {
+                    dialog.Controls.OfType<TextBox>().Single().Text = "Rome";
+                    dialog.AcceptButton.PerformClick();
+                });
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !SendKit.Get<PictureBox>(picker, "busySpinner").Visible)));
+                Assert.Equal(new[] { Strings.loading }, ProgramFixture.Ui(() => tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => picker.Close());
+            }
+        }
+
+        [Fact]
+        public void TheDevicePickerOpensWithoutFilesAndListsASavedDevice()
+        {
+            using (HeldDevice device = new HeldDevice())
+            {
+                SendKit.SendSettings(5, false);
+                Properties.Settings.Default.manuallyAdded = "[" + device.Saved + "]";
+                BonjourScanner picker = ProgramFixture.Ui(() =>
+                {
+                    BonjourScanner form = new BonjourScanner(true, null);
+                    form.Show();
+                    return form;
+                });
+                try
+                {
+                    DataGridView grid = SendKit.Get<DataGridView>(picker, "gridView");
+                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => grid.Rows.Cast<DataGridViewRow>().Any(r => device.Name.Equals(r.Cells[0].Value))), 20000));
+                }
+                finally
+                {
+                    ProgramFixture.Ui(() => SendKit.Get<Button>(picker, "buttonCancel").PerformClick());
+                }
+            }
+        }
+
+        [Fact]
+        public void AlbumsThatComeLateStayWithTheirDeviceAndTheChosenDeviceShowsItsOwn()
+        {
+            using (HeldDevice first = new HeldDevice())
+            using (HeldDevice second = new HeldDevice())
+            {
+                SendKit.SendSettings(5, false);
+                Properties.Settings.Default.manuallyAdded = "[" + first.Saved + "," + second.Saved + "]";
+                string[] files = { SendKit.NewFile(SendKit.NewFolder(), "a.jpg") };
+                BonjourScanner scanner = ProgramFixture.Ui(() =>
+                {
+                    BonjourScanner form = new BonjourScanner(files, false, null);
+                    form.Show();
+                    return form;
+                });
+                try
+                {
+                    DataGridView grid = SendKit.Get<DataGridView>(scanner, "gridView");
+                    List<string> retrieving = SendKit.Get<List<string>>(scanner, "retrieving");
+                    Func<HeldDevice, DataGridViewRow> row = device => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => device.Name.Equals(r.Cells[0].Value));
+                    Func<HeldDevice, bool> asked = device => ProgramFixture.Ui(() => retrieving.Contains("127.0.0.1:" + device.Port));
+                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => row(first) != null && row(second) != null), 20000));
+
+                    // The second device is chosen before the first one's albums come.
+                    ProgramFixture.Ui(() => grid.CurrentCell = row(first).Cells[0]);
+                    ProgramFixture.Ui(() => grid.CurrentCell = row(second).Cells[0]);
+                    first.Release();
+                    Assert.True(ProgramFixture.WaitFor(() => !asked(first)));
+                    second.Release();
+                    Assert.True(ProgramFixture.WaitFor(() => !asked(second)));
+                    Assert.Equal(second.Name + " album", ProgramFixture.Ui(() => SendKit.Get<ComboBox>(scanner, "albumList").Text));
+                }
+                finally
+                {
+                    ProgramFixture.Ui(() => SendKit.Get<Button>(scanner, "buttonCancel").PerformClick());
+                }
+            }
+        }
+
         /// <summary>
         /// Sends three files and a folder to a phone found over Bonjour, into the album the given
         /// step chooses, and checks that they arrive unchanged in that album's folder.

@@ -102,3 +102,59 @@ namespace PhotoSync.Tests
         }
     }
 }
+
+namespace PhotoSync.Tests
+{
+    /// <summary>
+    /// A device saved as added by hand: it answers /alive at once, and its one album only once
+    /// Release is called.
+    /// </summary>
+    internal class HeldDevice : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly ManualResetEvent released = new ManualResetEvent(false);
+        public readonly int Port = SendKit.FreePort();
+        public readonly string Name = "Device " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public HeldDevice()
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); } catch (Exception) { return; }
+                    ThreadPool.QueueUserWorkItem(state =>
+                    {
+                        context.Request.InputStream.CopyTo(Stream.Null);
+                        bool alive = context.Request.Url.AbsolutePath == "/alive";
+                        if (!alive)
+                            released.WaitOne();
+                        byte[] answer = Encoding.UTF8.GetBytes(alive ? "{\"system\":\"iOS\",\"devicetype\":\"iPhone\",\"servicename\":\"" + Name + "\"}"
+                            : "[{\"id\":\"1\",\"name\":\"" + Name + " album\",\"roll\":1}]");
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    });
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public string Saved
+        {
+            get { return "{\"address\":\"127.0.0.1\",\"port\":" + Port + "}"; }
+        }
+
+        public void Release()
+        {
+            released.Set();
+        }
+
+        public void Dispose()
+        {
+            released.Set();
+            listener.Close();
+        }
+    }
+}
