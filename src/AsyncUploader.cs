@@ -56,10 +56,11 @@ namespace PhotoSync
         /// </summary>
         public void startUpload(Action<Exception> onComplete, Action<long, long> onTransfer, Action<Exception> startImporting, String data, Dictionary<string, string> headerfields)
         {
+            StreamReader filestream = null;
             try
             {
                 Stream input = null;
-                StreamReader filestream = null;
+                HttpWebRequest request = null;
 
                 // With data given, filePath is ignored. ContentLength is the UTF-8 byte count, not
                 // the character count, e.g. "ä" counts 2.
@@ -67,13 +68,13 @@ namespace PhotoSync
                 {
                     // This is not a file upload, but a probabilistic match check. Use JSON as content.
                     byte[] buffer = System.Text.Encoding.UTF8.GetBytes(data);
-                    req = this.getRequestForStringData(uploadURL, buffer.Length);
+                    req = request = this.getRequestForStringData(uploadURL, buffer.Length);
                     input = new MemoryStream(buffer);
                 }
                 else
                 {
                     // This is a file upload process
-                    req = this.getRequest(uploadURL, this.filePath);
+                    req = request = this.getRequest(uploadURL, this.filePath);
                     // The StreamReader only opens the file. Its BaseStream is read raw, so no text
                     // decoding happens.
                     filestream = new StreamReader(filePath);
@@ -86,13 +87,13 @@ namespace PhotoSync
                 {
                     foreach (KeyValuePair<string, string> entry in headerfields)
                     {
-                        req.Headers.Add(entry.Key, entry.Value);
+                        request.Headers.Add(entry.Key, entry.Value);
                     }
                 }
 
                 // Buffering is off, so the bytes written must match ContentLength exactly or the
                 // request fails.
-                Stream output = req.GetRequestStream();
+                Stream output = request.GetRequestStream();
 
                 // This completion runs after both success and failure of the copy. It closes the
                 // streams before anything else.
@@ -134,43 +135,52 @@ namespace PhotoSync
 
                     if (completed == null)
                     {
-                        // Last transmission is completed. Get HTTP response.
-                        StreamReader reader = new StreamReader(((HttpWebResponse)req.GetResponse()).GetResponseStream());
-                        string responseFromServer = reader.ReadToEnd();
-                        long serial = -1;
-                        string time = "";
-
-                        if (data == null)
+                        try
                         {
-                            // not in JSON, interpret as XML document
-                            try
+                            // Last transmission is completed. Get HTTP response.
+                            StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
+                            string responseFromServer = reader.ReadToEnd();
+                            reader.Close();  // also closes the response
+                            long serial = -1;
+                            string time = "";
+
+                            if (data == null)
                             {
-                                XmlReaderSettings settings = new XmlReaderSettings();
-                                // Ignoring the DTD lets a reply with a DOCTYPE still be read.
-                                settings.DtdProcessing = DtdProcessing.Ignore;
-                                using (XmlReader xmlReader = XmlReader.Create(new StringReader(responseFromServer), settings))
+                                // not in JSON, interpret as XML document
+                                try
                                 {
-                                    // Now, gather the interesting information that the received XML contains
-                                    xmlReader.ReadToFollowing("div");
-                                    time = xmlReader.ReadElementContentAsString();
-                                    xmlReader.ReadToFollowing("div");
-                                    serial = xmlReader.ReadElementContentAsLong();
+                                    XmlReaderSettings settings = new XmlReaderSettings();
+                                    // Ignoring the DTD lets a reply with a DOCTYPE still be read.
+                                    settings.DtdProcessing = DtdProcessing.Ignore;
+                                    using (XmlReader xmlReader = XmlReader.Create(new StringReader(responseFromServer), settings))
+                                    {
+                                        // Now, gather the interesting information that the received XML contains
+                                        xmlReader.ReadToFollowing("div");
+                                        time = xmlReader.ReadElementContentAsString();
+                                        xmlReader.ReadToFollowing("div");
+                                        serial = xmlReader.ReadElementContentAsLong();
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    // ignored...
                                 }
                             }
-                            catch (Exception)
+                            else {
+                              // data was in JSON probabilistic match... these are OK with HTTP 200
+                              serial = 0;
+                            }
+
+                            // Any answer other than 0 reports a failure
+                            if (serial != 0)
                             {
-                                // ignored...
+                                completed= new InvalidOperationException(time);
                             }
                         }
-                        else {
-                          // data was in JSON probabilistic match... these are OK with HTTP 200
-                          serial = 0;
-                        }
-
-                        // Any answer other than 0 reports a failure
-                        if (serial != 0)
+                        catch (Exception ex)
                         {
-                            completed= new InvalidOperationException(time);
+                            // An HTTP error status or a broken reply is this upload's result.
+                            completed = ex;
                         }
                     }
 
@@ -195,6 +205,10 @@ namespace PhotoSync
                 {
                     log.Error(ex1.Message);
                 }
+                if (filestream != null)
+                {
+                    filestream.Close();  // close the file stream
+                }
                 onComplete(ex1);
             }
         }
@@ -202,15 +216,17 @@ namespace PhotoSync
         /// <summary>
         /// Looks up the "Content Type" value under the lowercased extension in HKEY_CLASSES_ROOT,
         /// e.g. ".jpg" gives "image/jpeg". If the key or value is missing, it falls back to
-        /// "application/octetstream".
+        /// "application/octet-stream".
         /// </summary>
         private string MimeType(string Filename)
         {
-            string mime = "application/octetstream";
+            string mime = "application/octet-stream";
             string ext = System.IO.Path.GetExtension(Filename).ToLower();
             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext);
             if (rk != null && rk.GetValue("Content Type") != null)
                 mime = rk.GetValue("Content Type").ToString();
+            if (rk != null)
+                rk.Close();
             return mime;
         }
 
