@@ -239,7 +239,7 @@ namespace PhotoSync
                 {
                     File.Delete(Path.Combine(autotransferPath, autotransferFilename));
                 }
-                catch (IOException)
+                catch (Exception)
                 {
 
                 }
