@@ -383,11 +383,13 @@ namespace PhotoSync
 		/// <summary>
 		/// Downloads a dropped URL into a temporary file and renames it to the URL's last segment,
 		/// unescaped, so the device sees that name. Example: ".../a%20b.jpg" becomes "a b.jpg" in
-		/// the temporary folder. Returns null if the download fails.
+		/// the temporary folder; if that name is taken, the temporary name is kept. Returns null if
+		/// the download fails.
 		/// </summary>
 		public string getTempFileFromURL(string URL)
 		{
 			FileStream fs = null;
+			HttpWebResponse Response = null;
 			string returnName = null;
 			string tempName = null;
 			try
@@ -409,7 +411,7 @@ namespace PhotoSync
 				}
 				HttpWebRequest Request = (HttpWebRequest)WebRequest.Create(URL);
 				Request.Method = "GET";
-				HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
+				Response = (HttpWebResponse)Request.GetResponse();
 				Stream s = Response.GetResponseStream();
 				fs = new FileStream(tempName, FileMode.OpenOrCreate);
 				byte[] buffer = new byte[4096];
@@ -439,6 +441,10 @@ namespace PhotoSync
 					fs = null;
 					File.SetAttributes(tempName, FileAttributes.Normal);
 				}
+				if (Response != null)
+				{
+					Response.Close();
+				}
 				// The second GetFileName drops any path part that only appears after unescaping,
 				// such as an encoded slash. An empty, "." or ".." segment falls back to the
 				// temporary name.
@@ -458,6 +464,7 @@ namespace PhotoSync
 					{
 						log.Error("Error copying temp file: " + e.Message);
 					}
+					returnName = tempName;
 				}
 			}
 			return returnName;
@@ -470,8 +477,11 @@ namespace PhotoSync
 				HttpWebRequest Request = (HttpWebRequest)WebRequest.Create(URL);
 				Request.Method = "GET";
 				HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
-				Bitmap bmp = new Bitmap(Response.GetResponseStream());
+				// The bitmap reads its stream as long as it lives, so it gets a copy in memory.
+				MemoryStream data = new MemoryStream();
+				Response.GetResponseStream().CopyTo(data);
 				Response.Close();
+				Bitmap bmp = new Bitmap(data);
 				return bmp;
 			}
 			catch (Exception e)
@@ -532,6 +542,8 @@ namespace PhotoSync
 					Rectangle rect = new Rectangle(0, 0, width, height);
 					gr.DrawImage(image, rect);
 					bmp.Save(imgFileName, image.RawFormat);
+					gr.Dispose();
+					bmp.Dispose();
 				}
 			}
 			catch (Exception e)
@@ -566,12 +578,13 @@ namespace PhotoSync
 			fileCounter++;
 			//get the filename without path
 			x_filename = Path.GetFileName(filepath);
+			string queuedPath = filepath;
 
 			// if its a dropped file, copy it to a temp file first
 			try
 			{
 				if (filepath.ToLower().StartsWith("http://")) {
-					filepath = getTempFileFromURL(filepath);
+					filepath = getTempFileFromURL(filepath) ?? filepath;
 					nextFile = filepath;
 					isTempfile = true;
 				}
@@ -644,7 +657,7 @@ namespace PhotoSync
 			// Collects queued paths that contain this file's path without its extension, such as a
 			// photo and a video sharing a base name; their names are sent only when there is more
 			// than one.
-			List<string> resources = allUploadFiles.Where(x => x.Contains(filepath.Substring(0, filepath.Length-Path.GetExtension(filepath).Length))).ToList();
+			List<string> resources = allUploadFiles.Where(x => x.Contains(queuedPath.Substring(0, queuedPath.Length-Path.GetExtension(queuedPath).Length))).ToList();
 			if (resources != null && resources.Count > 1) {
 				var dirlist = new List<String>();
 				for (var i = 0; i < resources.Count; ++i) {
@@ -673,9 +686,10 @@ namespace PhotoSync
 				AsyncUploader uploader = new AsyncUploader(filepath, uploadUrl);
 				uploader.startUpload((completed) => {
 					// Upload callbacks run off the UI thread; completion is marshalled back with
-					// BeginInvoke.
+					// BeginInvoke. This file's preview is disposed there too, once another shows.
+					Image preview = picture.Image;
 					BeginInvoke(this._didCompleteFileUpload, completed);
-					picture.Image.Dispose();
+					BeginInvoke(new Action(() => { if (picture.Image != preview) preview.Dispose(); }));
 				},
 				(now, total) =>
 					{
@@ -850,7 +864,7 @@ namespace PhotoSync
 			// Clearing the saved queue first means the resume prompt on close finds nothing to
 			// offer.
 			_uploadFileDelegate = null;
-			_didCompleteFileUpload = null;
+			cancelling = true;
 			setUploadFiles(new List<string>());
 			stopTransfer();
 		}
