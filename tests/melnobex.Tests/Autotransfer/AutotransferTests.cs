@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -98,6 +99,36 @@ namespace PhotoSync.Tests
             }
             finally
             {
+                phone.Stop();
+            }
+        }
+
+        [Fact]
+        public void AFileThatCannotBeDeletedAfterItsTransferIsStillReportedAsSent()
+        {
+            string dir = SendKit.NewFolder();
+            int port = SendKit.FreePort();
+            Phone phone = new Phone(port, Path.Combine(dir, "phone"), false, "Phone " + Guid.NewGuid().ToString("N"));
+            ProgramFixture.Main.ToString();
+            Properties.Settings.Default.autotransferDeviceAddress = "127.0.0.1";
+            Properties.Settings.Default.autotransferDevicePort = port;
+            Properties.Settings.Default.autotransferDeviceTargetAlbum = "Kept";
+            Properties.Settings.Default.autotransferDeleteAterTransfer = true;
+            string photo = SendKit.NewFile(dir, "photo.jpg");
+            // Deleting it is denied, even to root.
+            Process.Start("chattr", "+i " + photo).WaitForExit();
+            phone.Start();
+            try
+            {
+                bool? result = null;
+                new Autotransfer(dir, "photo.jpg", done => result = done);
+                Assert.True(ProgramFixture.WaitFor(() => result != null, 30000));
+                Assert.True(result.Value);
+                Assert.True(File.Exists(Path.Combine(dir, "phone", "Kept", "photo.jpg")));
+            }
+            finally
+            {
+                Process.Start("chattr", "-i " + photo).WaitForExit();
                 phone.Stop();
             }
         }

@@ -66,13 +66,14 @@ namespace PhotoSync.Tests
 
     /// <summary>
     /// A device that opens and closes every transfer and answers each upload with the given status
-    /// and body; it counts the uploads.
+    /// and body, once Answer is set; it counts the uploads.
     /// </summary>
     internal class AnsweringDevice : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         public readonly int Port = SendKit.FreePort();
         public int Uploads;
+        public readonly ManualResetEvent Answer = new ManualResetEvent(true);
 
         public AnsweringDevice(int status, string body)
         {
@@ -87,17 +88,21 @@ namespace PhotoSync.Tests
                     context.Request.InputStream.CopyTo(Stream.Null);
                     bool upload = !context.Request.Url.AbsolutePath.EndsWith("Transfer");
                     if (upload)
+                    {
                         Interlocked.Increment(ref Uploads);
+                        Answer.WaitOne();
+                    }
                     byte[] answer = Encoding.UTF8.GetBytes(upload ? body : "OK");
                     context.Response.StatusCode = upload ? status : 200;
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
-                    context.Response.Close();
+                    // The sender may have given up waiting.
+                    try { context.Response.OutputStream.Write(answer, 0, answer.Length); context.Response.Close(); } catch (Exception) { }
                 }
             }) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
+            Answer.Set();
             listener.Close();
         }
     }

@@ -4,7 +4,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Xunit;
@@ -103,6 +105,73 @@ namespace PhotoSync.Tests
                 Assert.Equal(fails ? 1 : 2, device.Uploads);
                 Assert.Equal(fails ? new[] { "b.jpg" } : new string[0],
                     JsonConvert.DeserializeObject<List<string>>(Properties.Settings.Default.uploadFiles).Select(Path.GetFileName));
+            }
+        }
+
+        [Fact]
+        public void AnErrorStatusAfterTheCopyIsReportedOnceAndImportingStartsOnce()
+        {
+            string file = SendKit.NewFile(SendKit.NewFolder(), "a.jpg");
+            using (AnsweringDevice device = new AnsweringDevice(500, "Error"))
+            {
+                int importing = 0, completions = 0;
+                Exception result = null;
+                new AsyncUploader(file, "http://127.0.0.1:" + device.Port + "/a.jpg").startUpload(
+                    e => { result = e; Interlocked.Increment(ref completions); }, (now, total) => { }, e => Interlocked.Increment(ref importing));
+                Assert.True(ProgramFixture.WaitFor(() => completions > 0));
+                Thread.Sleep(1000);
+                Assert.IsType<WebException>(result);
+                Assert.Equal(1, importing);
+                Assert.Equal(1, completions);
+            }
+        }
+
+        [Fact]
+        public void ADroppedAddressThatCannotBeDownloadedFailsTheTransfer()
+        {
+            List<string> files = new List<string> { "http://127.0.0.1:" + SendKit.FreePort() + "/gone.jpg", SendKit.NewFile(SendKit.NewFolder(), "b.jpg") };
+            Assert.Equal(new[] { "b.jpg" }, Transferred(files, 0, false, 0));
+        }
+
+        [Fact]
+        public void CancelDuringAnUploadEndsTheTransferAndDeletesTheResizedCopy()
+        {
+            string photo = Path.Combine(SendKit.NewFolder(), "a.jpg");
+            using (Bitmap bitmap = new Bitmap(1600, 1200))
+                bitmap.Save(photo, ImageFormat.Jpeg);
+            string[] temporary = Directory.GetFiles(Path.GetTempPath(), "*.jpg");
+            Assert.Empty(Transferred(new List<string> { photo, photo }, 4, true, 1));
+            Assert.Equal(temporary, Directory.GetFiles(Path.GetTempPath(), "*.jpg"));
+        }
+
+        /// <summary>
+        /// Sends the files, resized as given, to a device that answers every upload with success,
+        /// cancelled while the first upload waits for its answer if asked; checks the uploads
+        /// counted and returns the names kept for resuming.
+        /// </summary>
+        private static IEnumerable<string> Transferred(List<string> files, int resizeImages, bool cancel, int uploads)
+        {
+            SendKit.SendSettings(5, true);
+            Properties.Settings.Default.resizeImages = resizeImages;
+            using (AnsweringDevice device = new AnsweringDevice(200, "<html><body><div>OK</div>\n<div>0</div></body></html>"))
+            {
+                if (cancel)
+                    device.Answer.Reset();
+                TransferWindow window = ProgramFixture.Ui(() => new TransferWindow(files, "127.0.0.1:" + device.Port, "Device", null, null, -1));
+                ProgramFixture.Ui(() =>
+                {
+                    window.Show();
+                    window.beginWithUpload();
+                });
+                if (cancel)
+                {
+                    Assert.True(ProgramFixture.WaitFor(() => device.Uploads == 1));
+                    ProgramFixture.Ui(() => window.CancelButton.PerformClick());
+                    device.Answer.Set();
+                }
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !Application.OpenForms.OfType<TransferWindow>().Any()), 20000));
+                Assert.Equal(uploads, device.Uploads);
+                return JsonConvert.DeserializeObject<List<string>>(Properties.Settings.Default.uploadFiles).Select(Path.GetFileName).ToList();
             }
         }
 
