@@ -688,8 +688,15 @@ namespace PhotoSync
 					// Upload callbacks run off the UI thread; completion is marshalled back with
 					// BeginInvoke. This file's preview is disposed there too, once another shows.
 					Image preview = picture.Image;
-					BeginInvoke(this._didCompleteFileUpload, completed);
-					BeginInvoke(new Action(() => { if (picture.Image != preview) preview.Dispose(); }));
+					try {
+						BeginInvoke(this._didCompleteFileUpload, completed);
+						BeginInvoke(new Action(() => { if (picture.Image != preview) preview.Dispose(); }));
+					} catch (InvalidOperationException e) {
+						// A cancel may have closed the window before the aborted upload ends.
+						if (log.IsErrorEnabled) {
+							log.Error ("Error during upload: " + e.Message);
+						}
+					}
 				},
 				(now, total) =>
 					{
