@@ -138,11 +138,21 @@ namespace PhotoSync.Tests
                     Assert.True(ProgramFixture.WaitFor(() => !asked(first)));
                     second.Release();
                     Assert.True(ProgramFixture.WaitFor(() => !asked(second)));
-                    Assert.Equal(second.Name + " album", ProgramFixture.Ui(() => SendKit.Get<ComboBox>(scanner, "albumList").Text));
+                    // Chosen again, for a device found meanwhile rebuilds the rows and moves the choice.
+                    Assert.Equal(second.Name + " album", ProgramFixture.Ui(() =>
+                    {
+                        grid.CurrentCell = row(second).Cells[0];
+                        return SendKit.Get<ComboBox>(scanner, "albumList").Text;
+                    }));
                 }
                 finally
                 {
-                    ProgramFixture.Ui(() => SendKit.Get<Button>(scanner, "buttonCancel").PerformClick());
+                    ProgramFixture.Ui(() =>
+                    {
+                        try { SendKit.Get<Button>(scanner, "buttonCancel").PerformClick(); }
+                        // Mono's grid can fail to drop the chosen row as the list is cleared.
+                        catch (InvalidOperationException) { scanner.Close(); }
+                    });
                 }
             }
         }

@@ -166,7 +166,9 @@ namespace PhotoSync.Tests
                 if (cancel)
                 {
                     Assert.True(ProgramFixture.WaitFor(() => device.Uploads == 1));
-                    ProgramFixture.Ui(() => window.CancelButton.PerformClick());
+                    // Not waited for: the stop that the click sends is answered only after the upload.
+                    ProgramFixture.Main.BeginInvoke(new Action(() => window.CancelButton.PerformClick()));
+                    Assert.True(ProgramFixture.WaitFor(() => SendKit.Get<object>(window, "_uploadFileDelegate") == null));
                     device.Answer.Set();
                 }
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => !Application.OpenForms.OfType<TransferWindow>().Any()), 20000));
