@@ -149,9 +149,9 @@ namespace PhotoSync.Tests
                 {
                     ProgramFixture.Ui(() =>
                     {
-                        try { SendKit.Get<Button>(scanner, "buttonCancel").PerformClick(); }
-                        // Mono's grid can fail to drop the chosen row as the list is cleared.
-                        catch (InvalidOperationException) { scanner.Close(); }
+                        // Mono's grid can fail to move off the chosen row as the list is cleared.
+                        SendKit.Get<DataGridView>(scanner, "gridView").CurrentCell = null;
+                        SendKit.Get<Button>(scanner, "buttonCancel").PerformClick();
                     });
                 }
             }

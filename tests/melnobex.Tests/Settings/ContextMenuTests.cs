@@ -41,6 +41,8 @@ namespace PhotoSync.Tests
         [Fact]
         public void SettingsOptionWritesAndRemovesEntries()
         {
+            // The program's start reloads the settings, so it comes first.
+            ProgramFixture.Main.ToString();
             foreach (bool ticked in new[] { true, false })
             {
                 Properties.Settings.Default.shellExtension = !ticked;

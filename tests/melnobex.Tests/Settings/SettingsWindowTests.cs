@@ -10,6 +10,12 @@ namespace PhotoSync.Tests
     /// <summary>The settings window's own buttons, run on the program's UI thread.</summary>
     public class SettingsWindowTests
     {
+        public SettingsWindowTests()
+        {
+            // The program's start reloads the settings, so it comes first.
+            ProgramFixture.Main.ToString();
+        }
+
         private static T Control<T>(string field)
         {
             return (T)typeof(PhotoSync).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ProgramFixture.Main);

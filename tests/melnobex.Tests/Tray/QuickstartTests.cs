@@ -12,6 +12,8 @@ namespace PhotoSync.Tests
         [InlineData("buttonLater", true)]
         public void ShowAtStartOption(string button, bool expected)
         {
+            // The program's start reloads the settings, so it comes first.
+            ProgramFixture.Main.ToString();
             Properties.Settings.Default.showQuickstart = true;
             Properties.Settings.Default.Save();
 
