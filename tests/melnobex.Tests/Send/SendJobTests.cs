@@ -119,7 +119,13 @@ namespace PhotoSync.Tests
                 string[] files = { SendKit.NewFile(SendKit.NewFolder(), "a.jpg") };
                 BonjourScanner scanner = ProgramFixture.Ui(() =>
                 {
-                    BonjourScanner form = new BonjourScanner(files, false, null);
+                    // Browsing an empty Bonjour folder, the scanner lists the two saved devices
+                    // alone, so no device found or gone meanwhile rebuilds the rows.
+                    string zeroconf = Environment.GetEnvironmentVariable("MELNOBEX_ZEROCONF_DIR");
+                    Environment.SetEnvironmentVariable("MELNOBEX_ZEROCONF_DIR", SendKit.NewFolder());
+                    BonjourScanner form;
+                    try { form = new BonjourScanner(files, false, null); }
+                    finally { Environment.SetEnvironmentVariable("MELNOBEX_ZEROCONF_DIR", zeroconf); }
                     form.Show();
                     return form;
                 });
@@ -138,7 +144,7 @@ namespace PhotoSync.Tests
                     Assert.True(ProgramFixture.WaitFor(() => !asked(first)));
                     second.Release();
                     Assert.True(ProgramFixture.WaitFor(() => !asked(second)));
-                    // Chosen again, for a device found meanwhile rebuilds the rows and moves the choice.
+                    // Chosen again, the device shows its own albums from the cache.
                     Assert.Equal(second.Name + " album", ProgramFixture.Ui(() =>
                     {
                         grid.CurrentCell = row(second).Cells[0];
@@ -193,8 +199,13 @@ namespace PhotoSync.Tests
                 // The first row, chosen by the grid itself, may be another device whose albums
                 // would land under whichever row is chosen when they come.
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => SendKit.Get<List<string>>(scanner, "retrieving").Count == 0), 30000));
-                ProgramFixture.Ui(() => grid.CurrentCell = row().Cells[0]);
-                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => albums.Visible && albums.Items.Count == 2)));
+                // Chosen again while waiting, for a device found meanwhile rebuilds the rows and moves the choice.
+                Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() =>
+                {
+                    if (grid.CurrentRow != row())
+                        grid.CurrentCell = row().Cells[0];
+                    return albums.Visible && albums.Items.Count == 2;
+                })));
                 chooseAlbum(albums);
                 Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => album.Equals(albums.Text))));
 
