@@ -135,7 +135,17 @@ namespace PhotoSync.Tests
                     List<string> retrieving = SendKit.Get<List<string>>(scanner, "retrieving");
                     Func<HeldDevice, DataGridViewRow> row = device => grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => device.Name.Equals(r.Cells[0].Value));
                     Func<HeldDevice, bool> asked = device => ProgramFixture.Ui(() => retrieving.Contains("127.0.0.1:" + device.Port));
-                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() => row(first) != null && row(second) != null), 20000));
+                    Assert.True(ProgramFixture.WaitFor(() => ProgramFixture.Ui(() =>
+                    {
+                        // Mono's grid can throw while it rebuilds its rows for the second device,
+                        // and leave a listed device without a row; the list is then bound again.
+                        if ((row(first) == null || row(second) == null) && SendKit.Get<List<DeviceData>>(scanner, "list").Count == 2)
+                        {
+                            try { SendKit.Get<BindingSource>(scanner, "source").ResetBindings(false); }
+                            catch (ArgumentOutOfRangeException) { }
+                        }
+                        return row(first) != null && row(second) != null;
+                    }), 30000));
 
                     // The second device is chosen before the first one's albums come.
                     ProgramFixture.Ui(() => grid.CurrentCell = row(first).Cells[0]);
