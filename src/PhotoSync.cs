@@ -232,47 +232,47 @@ namespace PhotoSync
 			try
 			{
 				// build our tree menu
-				TreeNode tts = new TreeNode(Strings.GeneralSettings);
-				tts.Name = "generalSettings";
+				TreeNode generalSettingsNode = new TreeNode(Strings.GeneralSettings);
+				generalSettingsNode.Name = "generalSettings";
 				
-				TreeNode child = new TreeNode(Strings.StartupOptions);
-				child.Name = "startupOptions";
+				TreeNode startupOptionsNode = new TreeNode(Strings.StartupOptions);
+				startupOptionsNode.Name = "startupOptions";
 				
-				TreeNode child2 = new TreeNode(Strings.visualAppearance);
-				child2.Name = "visualAppearance";
+				TreeNode visualAppearanceNode = new TreeNode(Strings.visualAppearance);
+				visualAppearanceNode.Name = "visualAppearance";
 				
-				TreeNode child3 = new TreeNode(Strings.deviceAutoDetection);
-				child3.Name = "deviceAutoDetection";
+				TreeNode deviceAutoDetectionNode = new TreeNode(Strings.deviceAutoDetection);
+				deviceAutoDetectionNode.Name = "deviceAutoDetection";
 				
-				TreeNode child4 = new TreeNode(Strings.serviceSupport);
-				child4.Name = "serviceSupport";
+				TreeNode serviceSupportNode = new TreeNode(Strings.serviceSupport);
+				serviceSupportNode.Name = "serviceSupport";
 				
-				TreeNode child5 = new TreeNode(Strings.autotransfer);
-				child5.Name = "autotransfer";
+				TreeNode autotransferNode = new TreeNode(Strings.autotransfer);
+				autotransferNode.Name = "autotransfer";
 				
-				tts.Nodes.Add(child);
-				tts.Nodes.Add(child2);
-				tts.Nodes.Add(child3);
-				tts.Nodes.Add(child4);
-				tts.Nodes.Add(child5);
+				generalSettingsNode.Nodes.Add(startupOptionsNode);
+				generalSettingsNode.Nodes.Add(visualAppearanceNode);
+				generalSettingsNode.Nodes.Add(deviceAutoDetectionNode);
+				generalSettingsNode.Nodes.Add(serviceSupportNode);
+				generalSettingsNode.Nodes.Add(autotransferNode);
 				
-				tts.Expand();
+				generalSettingsNode.Expand();
 				
-				TreeNode tts2 = new TreeNode(Strings.labelSend);
-				tts2.Name = "send";
+				TreeNode sendNode = new TreeNode(Strings.labelSend);
+				sendNode.Name = "send";
 				
-				TreeNode tts3 = new TreeNode(Strings.labelReceive);
-				tts3.Name = "receive";
+				TreeNode receiveNode = new TreeNode(Strings.labelReceive);
+				receiveNode.Name = "receive";
 				
-				settingsSections.Nodes.Add(tts);
-				settingsSections.Nodes.Add(tts2);
-				settingsSections.Nodes.Add(tts3);
+				settingsSections.Nodes.Add(generalSettingsNode);
+				settingsSections.Nodes.Add(sendNode);
+				settingsSections.Nodes.Add(receiveNode);
 				
 				settingsSections.AfterSelect += settingsSections_AfterSelect;
 				
 				// Selecting the root node fires settingsSections_AfterSelect, subscribed just
 				// above, so the general settings tab is the first one shown.
-				settingsSections.SelectedNode = tts;
+				settingsSections.SelectedNode = generalSettingsNode;
 				
 				// cut tabs to not appear them
 				tabControl.Region = new Region(tabControl.DisplayRectangle);
@@ -488,10 +488,10 @@ namespace PhotoSync
 			}
 			else
 			{
-				string str = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, Properties.Settings.Default.autotransferPath);
-				if (str != null)
+				string selectedPath = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, Properties.Settings.Default.autotransferPath);
+				if (selectedPath != null)
 				{
-					this.setTextBoxText(textBoxAutotransferPath, str);
+					this.setTextBoxText(textBoxAutotransferPath, selectedPath);
 				}
 			}
 			
@@ -1044,24 +1044,24 @@ namespace PhotoSync
 		/// </summary>
 		public void removeManualDevice(ManualDevice md) 
 		{
-			ManualDevicesDataSource mdds = new ManualDevicesDataSource(Properties.Settings.Default.manuallyAdded);
+			ManualDevicesDataSource manualDevices = new ManualDevicesDataSource(Properties.Settings.Default.manuallyAdded);
 			
 			ManualDevice targetOne = null;
 			
-			foreach(ManualDevice dd in mdds)
+			foreach(ManualDevice device in manualDevices)
 			{
-				if (md.address.Equals(dd.address) && md.port == dd.port)
+				if (md.address.Equals(device.address) && md.port == device.port)
 				{
-					targetOne = dd;
+					targetOne = device;
 				}
 			}
 			
 			if(targetOne != null)
 			{
-				mdds.Remove(targetOne);
+				manualDevices.Remove(targetOne);
 			}
 			
-			Properties.Settings.Default.manuallyAdded = mdds.toJSON();
+			Properties.Settings.Default.manuallyAdded = manualDevices.toJSON();
 			Properties.Settings.Default.Save();
 		}
 		
@@ -1069,12 +1069,12 @@ namespace PhotoSync
 		/// Persists the pending upload list at once. If serialization fails, an empty JSON array is
 		/// stored so getUploadFiles still parses.
 		/// </summary>
-		public void setUploadFiles(List<string> l)
+		public void setUploadFiles(List<string> files)
 		{
 			// store the files which are left to transfer
 			try
 			{
-				string jsonString = JsonConvert.SerializeObject(l);
+				string jsonString = JsonConvert.SerializeObject(files);
 				Properties.Settings.Default.uploadFiles = jsonString;
 				
 				Properties.Settings.Default.Save();
@@ -1116,9 +1116,9 @@ namespace PhotoSync
 			
 			BindingSource bs = new BindingSource();
 			
-			foreach (ManualDevice a in manDevDS)
+			foreach (ManualDevice device in manDevDS)
 			{
-				bs.Add(a);
+				bs.Add(device);
 			}
 			
 			dataGridManualDevices.DataSource = bs;
@@ -1187,9 +1187,9 @@ namespace PhotoSync
 			aDataGridViewCellStyle.ForeColor = receiveFoldersGridView.ForeColor; // nor text without one
 			
 			// reobtain datasource because we have changed the colors
-			ReceiveFoldersDataSource a = new ReceiveFoldersDataSource();
+			ReceiveFoldersDataSource folders = new ReceiveFoldersDataSource();
 			receiveFoldersDataSourceBindingSource =  new BindingSource();
-			receiveFoldersDataSourceBindingSource.DataSource = a;
+			receiveFoldersDataSourceBindingSource.DataSource = folders;
 			
 			receiveFoldersGridView.DataSource = receiveFoldersDataSourceBindingSource;
 			receiveFoldersGridView.DefaultCellStyle = aDataGridViewCellStyle;
@@ -1243,7 +1243,7 @@ namespace PhotoSync
 		/// Returns the chosen path, or null on cancel. FolderBrowserDialog needs an STA thread, and
 		/// the TopMost owner form makes the dialog open in front.
 		/// </summary>
-		private string selectFolderWithDialog(Environment.SpecialFolder rootfolder, string sel) {
+		private string selectFolderWithDialog(Environment.SpecialFolder rootfolder, string initialPath) {
 			
 			string selectedPath = null;
 			
@@ -1254,15 +1254,15 @@ namespace PhotoSync
 			           	folderBrowserDialog.Description = Strings.chooseNewSavePath;
 			           	folderBrowserDialog.RootFolder = rootfolder;
 			           	
-			           	if (sel != null) {
-			           		folderBrowserDialog.SelectedPath = sel;
+			           	if (initialPath != null) {
+			           		folderBrowserDialog.SelectedPath = initialPath;
 			           	}
 			           	
 			           	folderBrowserDialog.ShowNewFolderButton = true;
 			           	
-			           	Form a = new Form() { TopMost = true, TopLevel = true };
+			           	Form owner = new Form() { TopMost = true, TopLevel = true };
 			           	
-			           	if (folderBrowserDialog.ShowDialog(a) == DialogResult.Cancel)
+			           	if (folderBrowserDialog.ShowDialog(owner) == DialogResult.Cancel)
 			           	{
 			           		return;
 			           	}
@@ -1308,10 +1308,10 @@ namespace PhotoSync
 			}
 			else
 			{
-				string str = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, (string) receiveFoldersGridView.Rows[index].Cells[2].Value);
-				if (str != null)
+				string selectedPath = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, (string) receiveFoldersGridView.Rows[index].Cells[2].Value);
+				if (selectedPath != null)
 				{
-					receiveFoldersGridView.Rows[index].Cells[2].Value = str;
+					receiveFoldersGridView.Rows[index].Cells[2].Value = selectedPath;
 				}
 			}
 			
@@ -1350,10 +1350,10 @@ namespace PhotoSync
 				
 				if (fsDialog.ShowDialog(IntPtr.Zero))
 				{
-					ReceiveFolder d = new ReceiveFolder();
-					d.path = fsDialog.FileName;
-					d.title = Path.GetFileName(fsDialog.FileName); // default
-					((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Add(d);
+					ReceiveFolder folder = new ReceiveFolder();
+					folder.path = fsDialog.FileName;
+					folder.title = Path.GetFileName(fsDialog.FileName); // default
+					((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Add(folder);
 					receiveFoldersDataSourceBindingSource.ResetBindings(false);
 					
 					if (((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Count < 2) {
@@ -1369,13 +1369,13 @@ namespace PhotoSync
 			}
 			else 
 			{
-				string str = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
-				if (str != null)
+				string selectedPath = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+				if (selectedPath != null)
 				{
-					ReceiveFolder d = new ReceiveFolder();
-					d.path = str;
-					d.title = Path.GetFileName(str); // default
-					((ReceiveFoldersDataSource)receiveFoldersDataSourceBindingSource.DataSource).Add(d);
+					ReceiveFolder folder = new ReceiveFolder();
+					folder.path = selectedPath;
+					folder.title = Path.GetFileName(selectedPath); // default
+					((ReceiveFoldersDataSource)receiveFoldersDataSourceBindingSource.DataSource).Add(folder);
 					receiveFoldersDataSourceBindingSource.ResetBindings(false);
 					
 					if (((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Count < 2) {
@@ -1502,10 +1502,10 @@ namespace PhotoSync
 						}
 					}
 					else {
-						string str = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, (string) dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
-						if (str != null)
+						string selectedPath = selectFolderWithDialog(Environment.SpecialFolder.MyComputer, (string) dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+						if (selectedPath != null)
 						{
-							dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = str;
+							dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = selectedPath;
 						}
 					}
 				}
@@ -1578,25 +1578,25 @@ namespace PhotoSync
 			{
 				if(files != null)
 				{
-					List<string> ffiles = new List<string>(files);
+					List<string> fileList = new List<string>(files);
 					
-					if (ffiles.Contains("-openDDOnStartup"))
+					if (fileList.Contains("-openDDOnStartup"))
 					{
-						ffiles.Remove("-openDDOnStartup");
+						fileList.Remove("-openDDOnStartup");
 						showDragDropForm();
 						return true;
 					}
-					else if (ffiles.Contains("-openSettingsOnStartup"))
+					else if (fileList.Contains("-openSettingsOnStartup"))
 					{
-						ffiles.Remove("-openSettingsOnStartup");
+						fileList.Remove("-openSettingsOnStartup");
 						menuItemSettings_Click(this, null);
 						return true;
 					}
-					else if (ffiles.Contains("-useOldInstance"))
+					else if (fileList.Contains("-useOldInstance"))
 					{
 						// "-useOldInstance" is stripped, and sending continues with the remaining
 						// entries.
-						ffiles.Remove("-useOldInstance");
+						fileList.Remove("-useOldInstance");
 						
 						if (!showDragDrop)
 						{
@@ -1607,9 +1607,9 @@ namespace PhotoSync
 						}
 					}
 					
-					if(ffiles.Count > 0)
+					if(fileList.Count > 0)
 					{
-						BonjourScanner scannerForm = new BonjourScanner(ffiles.ToArray(), false, null);
+						BonjourScanner scannerForm = new BonjourScanner(fileList.ToArray(), false, null);
 						
 						if(scannerForm.foundFiles > 0)
 						{
@@ -1996,16 +1996,16 @@ namespace PhotoSync
 			
 			if (getSavePath() == null)
 			{
-				ReceiveFolder d = new ReceiveFolder();
-				d.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), @"melnobex");
-				d.title = Strings.defaultFolder;
-				d.active = true;
-				ReceiveFoldersDataSource ds = new ReceiveFoldersDataSource();
-				ds.Add(d);
-				Properties.Settings.Default.receiveDirectories = ds;
+				ReceiveFolder defaultFolder = new ReceiveFolder();
+				defaultFolder.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), @"melnobex");
+				defaultFolder.title = Strings.defaultFolder;
+				defaultFolder.active = true;
+				ReceiveFoldersDataSource folders = new ReceiveFoldersDataSource();
+				folders.Add(defaultFolder);
+				Properties.Settings.Default.receiveDirectories = folders;
 				
-				if(!Directory.Exists(d.path))
-					Directory.CreateDirectory(d.path);
+				if(!Directory.Exists(defaultFolder.path))
+					Directory.CreateDirectory(defaultFolder.path);
 				
 				if(Properties.Settings.Default.loadOnStartup)
 				{
@@ -2129,21 +2129,21 @@ namespace PhotoSync
 			
 			// The grid edits copies of the folders, so the settings change only when saveSettings
 			// assigns the list back.
-			ReceiveFoldersDataSource f = new ReceiveFoldersDataSource();
-			foreach(ReceiveFolder d in Properties.Settings.Default.receiveDirectories)
+			ReceiveFoldersDataSource folders = new ReceiveFoldersDataSource();
+			foreach(ReceiveFolder folder in Properties.Settings.Default.receiveDirectories)
 			{
-				ReceiveFolder g = new ReceiveFolder();
-				g.path = d.path;
-				g.title = d.title;
-				g.active = d.active;
-				g.uuid = d.uuid;
-				f.Add(g);
+				ReceiveFolder copy = new ReceiveFolder();
+				copy.path = folder.path;
+				copy.title = folder.title;
+				copy.active = folder.active;
+				copy.uuid = folder.uuid;
+				folders.Add(copy);
 			}
 			
 			receiveFoldersGridView.CancelEdit(); // an edit still open, such as a refused empty title, would throw on the new list
 			receiveFoldersGridView.CurrentCell = null;
 			receiveFoldersDataSourceBindingSource.Position = 0; // Mono throws when it lies past the new list
-			receiveFoldersDataSourceBindingSource.DataSource = f;
+			receiveFoldersDataSourceBindingSource.DataSource = folders;
 			if (((ReceiveFoldersDataSource)this.receiveFoldersDataSourceBindingSource.DataSource).Count < 2) {
 				buttonDeleteRow.Enabled = false;
 			}
@@ -2496,11 +2496,11 @@ namespace PhotoSync
 		{
 			try
 			{
-				int newUDPPort = Convert.ToInt32(textBoxServerPort.Text);
-				int currentUDPPort = Properties.Settings.Default.port;
+				int newPort = Convert.ToInt32(textBoxServerPort.Text);
+				int currentPort = Properties.Settings.Default.port;
 				
 				// catch invalid port input
-				if(newUDPPort < BUFFER_SIZE || newUDPPort > 65535)
+				if(newPort < BUFFER_SIZE || newPort > 65535)
 				{
 					MessageBox.Show(Strings.serverPortMessage, Strings.Error,
 					                MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -2516,7 +2516,7 @@ namespace PhotoSync
 				
 				// A new port needs a new listener, so the worker is restarted and the published
 				// service stopped.
-				if (currentUDPPort != newUDPPort) // restart services because they must use a new port
+				if (currentPort != newPort) // restart services because they must use a new port
 				{
 					stopWorker();
 					startWorker();
@@ -2622,12 +2622,12 @@ namespace PhotoSync
 			{
 				menuItemSyncFolder.DropDownItems.Clear();
 				
-				foreach (ReceiveFolder el in Properties.Settings.Default.receiveDirectories)
+				foreach (ReceiveFolder folder in Properties.Settings.Default.receiveDirectories)
 				{
 					ToolStripMenuItem menu = new ToolStripMenuItem();
-					menu.Text = el.title + " (" + el.path + ")";
-					menu.Checked = el.active;
-					menu.Name = el.path;
+					menu.Text = folder.title + " (" + folder.path + ")";
+					menu.Checked = folder.active;
+					menu.Name = folder.path;
 					menu.Click += Savepath_Click;
 					
 					menuItemSyncFolder.DropDownItems.Add(menu);
@@ -2644,11 +2644,11 @@ namespace PhotoSync
 		{
 			ToolStripMenuItem item = (ToolStripMenuItem)sender;
 			
-			foreach (ReceiveFolder el in Properties.Settings.Default.receiveDirectories)
+			foreach (ReceiveFolder folder in Properties.Settings.Default.receiveDirectories)
 			{
-				if (item.Name.Equals(el.path)) {
-					el.active = true;
-					setLastDataPath(el.path);
+				if (item.Name.Equals(folder.path)) {
+					folder.active = true;
+					setLastDataPath(folder.path);
 					
 					menuItemSyncFolder.Text = Strings.syncFolder + ": ...\\" + Path.GetFileName(getLastDataPath());
 					
@@ -2660,7 +2660,7 @@ namespace PhotoSync
 					item.Checked = true;
 				}
 				else {
-					el.active = false;
+					folder.active = false;
 				}
 			}
 			
@@ -2873,8 +2873,8 @@ namespace PhotoSync
 		
 		public void menuItemAppLog_Click(object sender, EventArgs e)
 		{
-			AppLogForm a = new AppLogForm();
-			a.Show();
+			AppLogForm appLogForm = new AppLogForm();
+			appLogForm.Show();
 		}
 		
 		/// <summary>
@@ -2936,8 +2936,8 @@ namespace PhotoSync
 			{
 				for(int i = 0; i < dataGridManualDevices.SelectedRows.Count; i++)
 				{
-					ManualDevice row = (ManualDevice) dataGridManualDevices.SelectedRows[i].DataBoundItem;
-					removeManualDevice(row);
+					ManualDevice device = (ManualDevice) dataGridManualDevices.SelectedRows[i].DataBoundItem;
+					removeManualDevice(device);
 				}
 				
 				updateManualDevicesList();
