@@ -1219,8 +1219,6 @@ namespace PhotoSync
 		/// </summary>
 		public void receiveFoldersGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			DataGridView dgv = (DataGridView) sender;
-			
 			if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
 			{
 				this.dataSourceChanged = true;
@@ -1910,7 +1908,7 @@ namespace PhotoSync
 					startInfo.Verb = "runas";
 					startInfo.WindowStyle = ProcessWindowStyle.Normal;
 					
-					Process proc = Process.Start(startInfo);
+					Process.Start(startInfo);
 				}
 				catch (Exception e)
 				{
@@ -1938,7 +1936,7 @@ namespace PhotoSync
 					startInfo.Verb = "runas";
 					startInfo.WindowStyle = ProcessWindowStyle.Normal;
 					
-					Process proc = Process.Start(startInfo);
+					Process.Start(startInfo);
 				}
 				catch (Exception e)
 				{
@@ -1971,7 +1969,7 @@ namespace PhotoSync
 					startInfo.Verb = "runas";
 					startInfo.WindowStyle = ProcessWindowStyle.Normal;
 					
-					Process proc = Process.Start(startInfo);
+					Process.Start(startInfo);
 				}
 				catch (Exception e)
 				{
