@@ -68,10 +68,10 @@ namespace PhotoSync {
 			/// </summary>
 			public bool OnData(ArraySegment<byte> data, Action continuation) {
 				if (binWriter != null) {
-					byte[] bA = new byte[data.Count];
+					byte[] chunk = new byte[data.Count];
 					transferredBytes += data.Count;
-					Buffer.BlockCopy(data.Array, data.Offset, bA, 0, data.Count);
-					binWriter.Write(bA);
+					Buffer.BlockCopy(data.Array, data.Offset, chunk, 0, data.Count);
+					binWriter.Write(chunk);
 				}
 				return false;
 			}
@@ -478,8 +478,8 @@ namespace PhotoSync {
 		/// Fractional seconds are kept.
 		/// </summary>
 		private static DateTime UnixTimestampToDateTime(double timestamp) {
-			System.DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-			return dtDateTime.AddSeconds(timestamp).ToLocalTime();
+			System.DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+			return epoch.AddSeconds(timestamp).ToLocalTime();
 		}
 
 		protected short filesToTransferForRequest(HttpRequestHead request) {
@@ -817,9 +817,9 @@ namespace PhotoSync {
 									try {
 										foreach (string header in request.Headers.Keys) {
 											if (header.ToLower().Equals("x-photosync-devicename")) {
-												byte[] x = Convert.FromBase64String(request.Headers[header]);
-												if (x != null) {
-													nameOfDevice = Encoding.UTF8.GetString(x);
+												byte[] nameBytes = Convert.FromBase64String(request.Headers[header]);
+												if (nameBytes != null) {
+													nameOfDevice = Encoding.UTF8.GetString(nameBytes);
 													if (nameOfDevice != null) {
 														nameOfDevice = invalidNameRegex.Replace(nameOfDevice,"_");
 													}
@@ -829,9 +829,9 @@ namespace PhotoSync {
 													}
 												}
 											} else if (header.ToLower().Equals("x-photosync-albumname")) {
-												byte[] x = Convert.FromBase64String(request.Headers[header]);
-												if (x != null) {
-													nameOfFolder = Encoding.UTF8.GetString(x);
+												byte[] nameBytes = Convert.FromBase64String(request.Headers[header]);
+												if (nameBytes != null) {
+													nameOfFolder = Encoding.UTF8.GetString(nameBytes);
 													if (nameOfFolder != null) {
 														nameOfFolder = invalidNameRegex.Replace(nameOfFolder, "_");
 													}
@@ -916,7 +916,7 @@ namespace PhotoSync {
 									if (nameOfFolder == null) {
 										nameOfFolder = "";
 									}
-									Boolean isFile = true;
+									Boolean noSessionHeader = true;
 									// Keep asking until the chosen folder exists. Cancel ends the
 									// transfer as an error, and a chosen folder replaces the old
 									// one in the saved settings.
@@ -946,7 +946,7 @@ namespace PhotoSync {
 										}
 									}
 									//add to list
-									isFile = true;
+									noSessionHeader = true;
 									// Per-session state is keyed by the x-session header value.
 									// Remove followed by Add replaces the old entry, and the file
 									// counter restarts at 0 for each new start request.
@@ -963,15 +963,15 @@ namespace PhotoSync {
 												fileCounters.Add(request.Headers[header], 0);
 												filesToTransfer.Remove(request.Headers[header]);
 												filesToTransfer.Add(request.Headers[header], numberOfFiles);
-												isFile = false;
+												noSessionHeader = false;
 											}
 										}
 									} catch (Exception) {
 									}
-									// isFile stays true only when no x-session header was present.
+									// noSessionHeader stays true only when no x-session header was present.
 									// The state is then stored under the fixed "default" key that
 									// the lookup helpers fall back to.
-									if (isFile) {
+									if (noSessionHeader) {
 										targetPaths.Remove(getDefaultIdentifier(request));
 										targetPaths.Add(getDefaultIdentifier(request), nameOfPath);
 										folderNames.Remove(getDefaultIdentifier(request));
@@ -1179,9 +1179,9 @@ namespace PhotoSync {
 										byte[] tempHash = md5.ComputeHash(tempStream);
 										tempStream.Close();
 
-										MD5 md5b = MD5.Create();
+										MD5 savedMd5 = MD5.Create();
 										FileStream savedStream = File.OpenRead(saveTo);
-										byte[] savedHash = md5b.ComputeHash(savedStream);
+										byte[] savedHash = savedMd5.ComputeHash(savedStream);
 										savedStream.Close();
 										// A file counts as already received only when both the
 										// length and the MD5 hash match, so an identical re-upload
@@ -1198,13 +1198,13 @@ namespace PhotoSync {
 											// IMG.jpg and IMG_1.jpg taken and different, the file
 											// lands in IMG_2.jpg.
 											while (File.Exists(Path.Combine(saveFolder, savedFileNameWithoutExtn + "_" + count + savedFileExt)) && !foundExistingFile) {
-												FileInfo targetInfo2 = new FileInfo(Path.Combine(saveFolder, savedFileNameWithoutExtn + "_" + count + savedFileExt));
-												long savedFileLength2 = targetInfo2.Length;
-												MD5 md5c = MD5.Create();
-												FileStream savedStreamB = File.OpenRead(Path.Combine(saveFolder, savedFileNameWithoutExtn + "_" + count + savedFileExt));
-												byte[] savedHash2 = md5c.ComputeHash(savedStreamB);
-												savedStreamB.Close();
-												if ((savedFileLength2 == tempFileLength) && Enumerable.SequenceEqual(tempHash, savedHash2)) {
+												FileInfo candidateInfo = new FileInfo(Path.Combine(saveFolder, savedFileNameWithoutExtn + "_" + count + savedFileExt));
+												long candidateLength = candidateInfo.Length;
+												MD5 candidateMd5 = MD5.Create();
+												FileStream candidateStream = File.OpenRead(Path.Combine(saveFolder, savedFileNameWithoutExtn + "_" + count + savedFileExt));
+												byte[] candidateHash = candidateMd5.ComputeHash(candidateStream);
+												candidateStream.Close();
+												if ((candidateLength == tempFileLength) && Enumerable.SequenceEqual(tempHash, candidateHash)) {
 													foundExistingFile = true;
 													sameFile = true;
 												} else {
