@@ -451,7 +451,7 @@ namespace PhotoSync {
 			// Share of files already completed. The current file does not count, because the
 			// counter was bumped on arrival. Example: counter 3 of 10 gives 0.2. A file count of 0
 			// gives infinity or NaN, with no exception.
-			percentage = (((((float)fileCounterForRequest(request)) - 1) * 1f) / (float)filesToTransferForRequest(request)) * 1f;
+			percentage = ((float)fileCounterForRequest(request) - 1) / filesToTransferForRequest(request);
 			container.setSyncMenuItemText(Strings.transferringTitle + " " + deviceType + " (" + string.Format(Strings.fileOf,fileCounterForRequest(request), filesToTransferForRequest(request) ) + ")");
 		}
 
@@ -1089,7 +1089,7 @@ namespace PhotoSync {
 									CultureInfo ci = new CultureInfo("en-US");
 									timestamp = double.Parse(recordTimeStr, ci.NumberFormat);
 									if (timestamp > 0) {
-										receiveDate = UnixTimestampToDateTime((double)timestamp);
+										receiveDate = UnixTimestampToDateTime(timestamp);
 									}
 								} catch (Exception) {
 								}
@@ -1304,7 +1304,7 @@ namespace PhotoSync {
 												timestamp = double.Parse(recordTimeStr, ci.NumberFormat);
 												if (timestamp > 0) {
 													var fileInfo = new FileInfo(saveTo);
-													DateTime creationDateOnFile = UnixTimestampToDateTime((double)timestamp);
+													DateTime creationDateOnFile = UnixTimestampToDateTime(timestamp);
 													fileInfo.CreationTime = creationDateOnFile;
 													if (Settings.Default.useRecordingDate) {
 														fileInfo.LastWriteTime = creationDateOnFile;
