@@ -155,8 +155,7 @@ namespace PhotoSync
 
                 // A PUT with ContentLength set needs a body to write; the payload itself carries
                 // nothing, and the parent id travels in the header.
-                string text = "NOP";
-                byte[] data = Encoding.UTF8.GetBytes(text);
+                byte[] data = Encoding.UTF8.GetBytes("NOP");
                 request.ContentLength = data.Length;
                 Stream stream = request.GetRequestStream();
                 stream.Write(data, 0, data.Length);
@@ -188,8 +187,8 @@ namespace PhotoSync
                     
                     // A missing "collectionType" makes ToString throw, and a missing "roll" makes
                     // the int cast throw; either drops the whole list into the catch.
-                    AlbumData data2 = new AlbumData { id = (string)album["id"], name = (string)album["name"], roll = (int)album["roll"], photokit = true, type = ((object)album["collectionType"]).ToString(), address = node.address };
-                    result.Add(data2);
+                    AlbumData albumData = new AlbumData { id = (string)album["id"], name = (string)album["name"], roll = (int)album["roll"], photokit = true, type = album["collectionType"].ToString(), address = node.address };
+                    result.Add(albumData);
                 }
             }
             catch (Exception e)
@@ -248,8 +247,7 @@ namespace PhotoSync
                     // Note we need to encode to base64 first, to avoid RFC2047
                     request.Headers.Add("X-CollectionType", Convert.ToBase64String(Encoding.UTF8.GetBytes(isAlbum ? "album" : "folder")));
                     request.Headers.Add("X-CollectionTitle", Convert.ToBase64String(Encoding.UTF8.GetBytes(title)));
-                    string text = "NOP";
-                    byte[] data = Encoding.UTF8.GetBytes(text);
+                    byte[] data = Encoding.UTF8.GetBytes("NOP");
                     request.ContentLength = data.Length;
                     Stream stream = request.GetRequestStream();
                     stream.Write(data, 0, data.Length);
@@ -304,8 +302,8 @@ namespace PhotoSync
                     node = new TreeNode(title);
                 }
 
-                AlbumData data2 = new AlbumData { id = uuid, name = title, roll = 0, photokit = true, type = isAlbum ? "album" : "folder", address = address };
-                node.Tag = data2;
+                AlbumData albumData = new AlbumData { id = uuid, name = title, roll = 0, photokit = true, type = isAlbum ? "album" : "folder", address = address };
+                node.Tag = albumData;
 
                 if (parentNode != null)
                 {
