@@ -33,10 +33,10 @@ namespace PhotoSync
 
         private bool manualMode = false;
         private bool manualPhotokit = false;
-        private long a = 0;
-        private long b = 0;
-        private long c = 0;
-        private long d = 0;
+        private long octetA = 0;
+        private long octetB = 0;
+        private long octetC = 0;
+        private long octetD = 0;
         private string manualAddress = "";
         private long port = 8080;
         private AlbumData currentAlbumSelection;
@@ -385,16 +385,16 @@ namespace PhotoSync
                             {
                                 try
                                 {
-                                    ManualDevice aliveResult = JsonConvert.DeserializeObject<ManualDevice>((string)e.Result);
+                                    ManualDevice foundDevice = JsonConvert.DeserializeObject<ManualDevice>((string)e.Result);
                                     NetService service = new NetService("local.", "_photosync._tcp.", "photosync");
-                                    ServiceData data = new ServiceData(aliveResult);
+                                    ServiceData data = new ServiceData(foundDevice);
                                     data.service = service;
 
                                     // Only non-desktop targets are listed, the same as
                                     // Bonjour-resolved services.
-                                    if ((aliveResult.system.Equals("Windows") == false) && (aliveResult.system.Equals("Mac") == false))
+                                    if ((foundDevice.system.Equals("Windows") == false) && (foundDevice.system.Equals("Mac") == false))
                                     {
-                                        addManualDevice(aliveResult, data);
+                                        addManualDevice(foundDevice, data);
                                     }
                                 }
                                 catch (Exception ex)
@@ -413,22 +413,22 @@ namespace PhotoSync
         /// Marshals to the UI thread because the worker may complete off the UI thread, as it does
         /// when started from the timer thread.
         /// </summary>
-        delegate void AddManualDeviceDelegate(ManualDevice aliveResult, ServiceData data);
-        private void addManualDevice(ManualDevice aliveResult, ServiceData data)
+        delegate void AddManualDeviceDelegate(ManualDevice foundDevice, ServiceData data);
+        private void addManualDevice(ManualDevice foundDevice, ServiceData data)
         {
             if (InvokeRequired)
             {
-                this.Invoke(new AddManualDeviceDelegate(addManualDevice), new object[] { aliveResult, data });
+                this.Invoke(new AddManualDeviceDelegate(addManualDevice), new object[] { foundDevice, data });
                 return;
             }
 
             // Bonjour and manual entries share the devices table keyed by name. The first one in
             // wins, and the other is not listed.
-            if (this.devices.ContainsKey(aliveResult.name) == false)
+            if (this.devices.ContainsKey(foundDevice.name) == false)
             {
-                this.devices.Add(aliveResult.name, data);
+                this.devices.Add(foundDevice.name, data);
 
-                this.list.Add(new DeviceData() { name = aliveResult.name, device = aliveResult.devicetype });
+                this.list.Add(new DeviceData() { name = foundDevice.name, device = foundDevice.devicetype });
                 this.source.ResetBindings(true);
                 this.labelFoundDevices.Text = string.Format(Strings.devicesFound, list.Count);
             }
@@ -771,7 +771,7 @@ namespace PhotoSync
                 {
                     log.Debug("use address " + endpoint.ToString() + " for device " + service.Name);
                 }
-                return endpoint.ToString(); ;
+                return endpoint.ToString();
             }
             else
             {
@@ -1115,14 +1115,14 @@ namespace PhotoSync
             else if (selected.roll == -2)
             {
                 // display new album selection
-                PhotokitAlbumSelection current = new PhotokitAlbumSelection(albumlists[selectedDevice], this.lastParentDirectory);
-                current.ShowDialog();
+                PhotokitAlbumSelection picker = new PhotokitAlbumSelection(albumlists[selectedDevice], this.lastParentDirectory);
+                picker.ShowDialog();
                 // Setting the index to 0 first selects the current album, so a cancelled picker
                 // leaves the old choice in place.
                 this.albumList.SelectedIndex = 0;
-                if (current.selectedAlbum != null)
+                if (picker.selectedAlbum != null)
                 {
-                    this.currentAlbumSelection = current.selectedAlbum;
+                    this.currentAlbumSelection = picker.selectedAlbum;
                     if (this.albumlists[selectedDevice] != null)
                     {
                         // Replaces item 0 in place so the "Change album selection" entry stays
@@ -1197,11 +1197,11 @@ namespace PhotoSync
                     MatchCollection mc = rex.Matches(this.textIP.Text);
                     if ((mc.Count == 1) && (mc[0].Groups.Count == 5))
                     {
-                        a = Convert.ToInt64(mc[0].Groups[1].Value);
-                        b = Convert.ToInt64(mc[0].Groups[2].Value);
-                        c = Convert.ToInt64(mc[0].Groups[3].Value);
-                        d = Convert.ToInt64(mc[0].Groups[4].Value);
-                        if ((a >= 1) && (a < 255) && (b >= 0) && (b < 255) && (c >= 0) && (c < 255) && (d >= 0) && (d < 255))
+                        octetA = Convert.ToInt64(mc[0].Groups[1].Value);
+                        octetB = Convert.ToInt64(mc[0].Groups[2].Value);
+                        octetC = Convert.ToInt64(mc[0].Groups[3].Value);
+                        octetD = Convert.ToInt64(mc[0].Groups[4].Value);
+                        if ((octetA >= 1) && (octetA < 255) && (octetB >= 0) && (octetB < 255) && (octetC >= 0) && (octetC < 255) && (octetD >= 0) && (octetD < 255))
                         {
                             ipValid = true;
                         }
@@ -1293,7 +1293,7 @@ namespace PhotoSync
                 {
                     // IP and port are saved only when the fetch did not throw; an empty album list
                     // still counts as success.
-                    Properties.Settings.Default.manualIP = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", a, b, c, d);
+                    Properties.Settings.Default.manualIP = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", octetA, octetB, octetC, octetD);
                     Properties.Settings.Default.manualPort = string.Format("{0:d}", port);
                     Properties.Settings.Default.Save();
 
@@ -1378,7 +1378,7 @@ namespace PhotoSync
             this.labelDeviceStatus.ForeColor = Color.Black;
 
             // create IP-address
-            this.manualAddress = string.Format("{0:d}.{1:d}.{2:d}.{3:d}:{4:d}", a, b, c, d, port);
+            this.manualAddress = string.Format("{0:d}.{1:d}.{2:d}.{3:d}:{4:d}", octetA, octetB, octetC, octetD, port);
             // Uses the address as the device key so the album cache and send logic work without a
             // grid row.
             this.selectedDevice = this.manualAddress;
@@ -1417,7 +1417,7 @@ namespace PhotoSync
 
                         ManualDevicesDataSource dataSource = new ManualDevicesDataSource(Properties.Settings.Default.manuallyAdded);
                         ManualDevice device = new ManualDevice();
-                        device.address = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", a, b, c, d);
+                        device.address = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", octetA, octetB, octetC, octetD);
                         device.port = Convert.ToInt32(port);
                         device.devicetype = aliveResult.devicetype;
                         device.name = aliveResult.servicename;
