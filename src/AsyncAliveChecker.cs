@@ -56,24 +56,24 @@ namespace PhotoSync
                 // Malformed JSON throws here. A body of JSON null leaves ar null, so the field
                 // reads throw and the check reports failure.
                 AliveResult ar = JsonConvert.DeserializeObject<AliveResult>(responseFromServer);
-                String host = ar.system;
+                String system = ar.system;
                 String devicetype = ar.devicetype;
                 String service = ar.servicename;
 
                 System.Console.WriteLine("Alive check to " + uploadURL + ": successful");
                 onComplete(null);
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                System.Console.WriteLine("Alive check to " + uploadURL + ": " + ex1.Message);
+                System.Console.WriteLine("Alive check to " + uploadURL + ": " + ex.Message);
                 if (log.IsErrorEnabled)
                 {
-                    log.Error(ex1.Message);
+                    log.Error(ex.Message);
                 }
                 // Releases the response, its stream and the connection left open by the error.
                 if (response != null)
                     response.Close();
-                onComplete(ex1);
+                onComplete(ex);
             }
         }
     }

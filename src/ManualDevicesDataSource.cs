@@ -23,12 +23,12 @@ namespace PhotoSync {
             return json;
         }
 
-        public bool DeviceExists(ManualDevice md) {
+        public bool DeviceExists(ManualDevice device) {
             try {
-                foreach (ManualDevice md2 in this) {
+                foreach (ManualDevice saved in this) {
                     // Devices match on address and port only. If an address in the list is null,
                     // the search ends with false.
-                    if (md2.address.Equals(md.address) && md.port.Equals(md2.port)) {
+                    if (saved.address.Equals(device.address) && device.port.Equals(saved.port)) {
                         return true;
                     }
                 }
