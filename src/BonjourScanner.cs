@@ -791,8 +791,8 @@ namespace PhotoSync
             {
                 try
                 {
-                    string folderId = null;
-                    string folderName = null;
+                    string albumName = null;
+                    string albumId = null;
                     int folderKey = -1;
 
                     if (this.albumList.Visible == true)
@@ -805,20 +805,20 @@ namespace PhotoSync
                         // folder null.
                         if (selectedAlbum.roll == 1)
                         {
-                            folderId = "standard";
-                            folderName = "standard";
+                            albumName = "standard";
+                            albumId = "standard";
                         }
                         else if (selectedAlbum.roll == 32768)
                         {
-                            // For a new album the user-typed name goes in folderId and the literal
-                            // "new" goes in folderName.
-                            folderId = selectedAlbum.name;
-                            folderName = "new";
+                            // For a new album the user-typed name goes in albumName and the literal
+                            // "new" goes in albumId.
+                            albumName = selectedAlbum.name;
+                            albumId = "new";
                         }
                         else if (selectedAlbum.roll >= 0)
                         {
-                            folderId = selectedAlbum.name;
-                            folderName = selectedAlbum.id; 
+                            albumName = selectedAlbum.name;
+                            albumId = selectedAlbum.id; 
                         }
                     }
 
@@ -871,7 +871,7 @@ namespace PhotoSync
                     stopBrowsing();
                     if (deviceSelection == false)
                     {
-                        TransferWindow transfer = new TransferWindow(this.uploadFiles, deviceAddress, deviceName, folderId, folderName, folderKey);
+                        TransferWindow transfer = new TransferWindow(this.uploadFiles, deviceAddress, deviceName, albumName, albumId, folderKey);
                         transfer.Show();
                         transfer.beginWithUpload();
                     }
