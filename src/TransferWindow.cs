@@ -63,8 +63,8 @@ namespace PhotoSync
 		private DelegateUploadFile _uploadFileDelegate;
 		private DelegateDidCompleteFileUpload _didCompleteFileUpload;
 		private DelegateDidCompleteDataUpload _didCompleteDataUpload;
-		private DelegateSetImporting setImportingDelegate = (a,b) => { ((Control)a).Text = b; };
-		private DelegateSetPercentage setPercentageDelegate = (a,b) => { ((Control)a).Text = b; };
+		private DelegateSetImporting setImportingDelegate = (a,b) => { a.Text = b; };
+		private DelegateSetPercentage setPercentageDelegate = (a,b) => { a.Text = b; };
 
 		private System.ComponentModel.IContainer components = null;
 		private PictureBox picture;
@@ -155,9 +155,9 @@ namespace PhotoSync
 				}
 				else
 				{
-					BonjourScanner b = new BonjourScanner(getUploadFiles().ToArray(), false, null);
-					if (b.foundFiles > 0) {
-						b.ShowDialog ();
+					BonjourScanner scanner = new BonjourScanner(getUploadFiles().ToArray(), false, null);
+					if (scanner.foundFiles > 0) {
+						scanner.ShowDialog ();
 					}
 						
 				}
@@ -169,11 +169,11 @@ namespace PhotoSync
 		/// Stores the queue as a JSON array in settings. If serializing fails, "[]" is stored so
 		/// getUploadFiles still reads an empty list.
 		/// </summary>
-		public void setUploadFiles(List<string> l)
+		public void setUploadFiles(List<string> files)
 		{
 			try
 			{
-				string json = JsonConvert.SerializeObject(l);
+				string json = JsonConvert.SerializeObject(files);
 				Properties.Settings.Default.uploadFiles = json;
 				Properties.Settings.Default.Save();
 			}
@@ -232,7 +232,7 @@ namespace PhotoSync
 			// Detaches first so a second click cannot start another cancel.
 			PhotoSync.Instance.menuItemCancelTransfer.Click -= this.menuItemCancelTransfer_Click;
 			PhotoSync.Instance.menuItemCancelTransfer.Visible = false;
-			button1_Click(sender, e);
+			cancelButton_Click(sender, e);
 		}
 
 		protected void startRotator() {
@@ -302,8 +302,7 @@ namespace PhotoSync
 				string msg = String.Format ("{0}\n{1}\n{2:#}\n{3}", Properties.Settings.Default.machineName, "Received Files",
 						                 uploadFiles.Count, "win");
 				if (albumID != null && albumName != null) {
-					string str = String.Format ("\n{0}\n{1}", albumID, albumName);
-					msg += str;
+					msg += String.Format ("\n{0}\n{1}", albumID, albumName);
 				}
 				AsyncUploader uploader = new AsyncUploader("http://" + uploadIP + "/startTransfer");
 				uploader.startUpload((completed) =>
@@ -351,7 +350,6 @@ namespace PhotoSync
 				stopping = true;
 				try {
 					string msg = "action";
-					UTF8Encoding encoding = new UTF8Encoding ();
 					AsyncUploader uploader = new AsyncUploader ("http://" + uploadIP + "/stopTransfer");
 
 					uploader.startUpload ((completed) => {
@@ -481,8 +479,7 @@ namespace PhotoSync
 				MemoryStream data = new MemoryStream();
 				Response.GetResponseStream().CopyTo(data);
 				Response.Close();
-				Bitmap bmp = new Bitmap(data);
-				return bmp;
+				return new Bitmap(data);
 			}
 			catch (Exception e)
 			{
@@ -815,7 +812,7 @@ namespace PhotoSync
 		/// </summary>
 		private void didTransferData(long now, long total)
 		{
-			double percent = (now * 100d) / (total * 1d);
+			double percent = (now * 100d) / total;
 			setPercentage(labelPercentCounter, String.Format(Strings.transferringProgress, percent));
 		}
 
@@ -866,7 +863,7 @@ namespace PhotoSync
 			}
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		private void cancelButton_Click(object sender, EventArgs e)
 		{
 			// Clearing the saved queue first means the resume prompt on close finds nothing to
 			// offer.
@@ -909,7 +906,7 @@ namespace PhotoSync
 			resources.ApplyResources(this.cancelButton, "cancelButton");
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.UseVisualStyleBackColor = true;
-			this.cancelButton.Click += new EventHandler(this.button1_Click);
+			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 			// 
 			// labelFileCounter
 			// 
