@@ -297,8 +297,8 @@ namespace PhotoSync
                 completed = (a) => { }; // success silently.
             }
             long totalTransferred = 0;
-            AsyncCallback rc = null;
-            rc = readResult =>
+            AsyncCallback readCallback = null;
+            readCallback = readResult =>
             {
                 try
                 {
@@ -314,7 +314,7 @@ namespace PhotoSync
                                 // Example: after two full chunks of a 100,000-byte file this
                                 // reports (65536, 100000).
                                 onTransfer(totalTransferred, this.contentLength);
-                                source.BeginRead(buffer, 0, buffer.Length, rc, null);
+                                source.BeginRead(buffer, 0, buffer.Length, readCallback, null);
                             }
                             catch (Exception exc)
                             {
@@ -333,7 +333,7 @@ namespace PhotoSync
                     completed(exc);
                 }
             };
-            source.BeginRead(buffer, 0, buffer.Length, rc, null);
+            source.BeginRead(buffer, 0, buffer.Length, readCallback, null);
         }
     }
 }
