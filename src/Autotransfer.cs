@@ -352,7 +352,6 @@ namespace PhotoSync
                 try
                 {
                     string postData = "action";
-                    new UTF8Encoding();
                     AsyncUploader uploader = new AsyncUploader("http://" + getUploadURL() + "/stopTransfer");
                     uploader.startUpload((ex) =>
                     {
