@@ -107,7 +107,7 @@ namespace PhotoSync {
             // 
             this.menuItemDragDrop.Name = "menuItemDragDrop";
             resources.ApplyResources(this.menuItemDragDrop, "menuItemDragDrop");
-            this.menuItemDragDrop.Click += new System.EventHandler(this.menuItemQuit_Click);
+            this.menuItemDragDrop.Click += new System.EventHandler(this.menuItemDragDrop_Click);
             // 
             // toolStripMenuItem4
             // 

@@ -149,9 +149,9 @@ namespace PhotoSync {
         }
 
         /// <summary>
-        /// The hide item is also wired here. Closing raises FormClosing, which notifies the parent.
+        /// Handles the hide item. Closing raises FormClosing, which notifies the parent.
         /// </summary>
-        private void menuItemQuit_Click(System.Object sender, System.EventArgs e) {
+        private void menuItemDragDrop_Click(System.Object sender, System.EventArgs e) {
             this.Close();
         }
 
@@ -165,7 +165,7 @@ namespace PhotoSync {
         }
 
         /// <summary>
-        /// The Quit item goes to the parent, unlike menuItemQuit_Click, which only closes this
+        /// The Quit item goes to the parent, unlike menuItemDragDrop_Click, which only closes this
         /// form.
         /// </summary>
         private void menuItemQuit_Click_1(object sender, EventArgs e) {
