@@ -190,7 +190,7 @@ namespace PhotoSync {
             // 
             this.menuItemQuit.Name = "menuItemQuit";
             resources.ApplyResources(this.menuItemQuit, "menuItemQuit");
-            this.menuItemQuit.Click += new System.EventHandler(this.menuItemQuit_Click_1);
+            this.menuItemQuit.Click += new System.EventHandler(this.menuItemQuit_Click);
             // 
             // labelRightClick
             // 

@@ -168,7 +168,7 @@ namespace PhotoSync {
         /// The Quit item goes to the parent, unlike menuItemDragDrop_Click, which only closes this
         /// form.
         /// </summary>
-        private void menuItemQuit_Click_1(object sender, EventArgs e) {
+        private void menuItemQuit_Click(object sender, EventArgs e) {
             _parent.menuItemQuit_Click(sender, e);
         }
 
