@@ -107,7 +107,7 @@ namespace PhotoSync {
             // 
             this.menuItemDragDrop.Name = "menuItemDragDrop";
             resources.ApplyResources(this.menuItemDragDrop, "menuItemDragDrop");
-            this.menuItemDragDrop.Click += new System.EventHandler(this.menuItemQuit_Click);
+            this.menuItemDragDrop.Click += new System.EventHandler(this.menuItemDragDrop_Click);
             // 
             // toolStripMenuItem4
             // 
@@ -190,7 +190,7 @@ namespace PhotoSync {
             // 
             this.menuItemQuit.Name = "menuItemQuit";
             resources.ApplyResources(this.menuItemQuit, "menuItemQuit");
-            this.menuItemQuit.Click += new System.EventHandler(this.menuItemQuit_Click_1);
+            this.menuItemQuit.Click += new System.EventHandler(this.menuItemQuit_Click);
             // 
             // labelRightClick
             // 
