@@ -43,8 +43,8 @@ namespace AppLimit.NetSparkle
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Sparkle(string appcastUrl)
         {
-            string local = Environment.GetEnvironmentVariable(AppcastVariable);
-            this.appcastUrl = string.IsNullOrEmpty(local) ? appcastUrl : local;
+            string appcastOverride = Environment.GetEnvironmentVariable(AppcastVariable);
+            this.appcastUrl = string.IsNullOrEmpty(appcastOverride) ? appcastUrl : appcastOverride;
             program = Assembly.GetCallingAssembly().GetName();
             uiContext = SynchronizationContext.Current;
         }
