@@ -748,7 +748,16 @@ namespace PhotoSync
 		{
 			if (checkBoxEnableAutotransfer.Checked)
 			{
-				if (autotransferService != null)
+				if ((autotransferService != null) && autotransferService.isManual())
+				{
+					// A device added by IP address has no resolved host name; its address stands
+					// in for it.
+					Properties.Settings.Default.autotransferDeviceHostname = autotransferService.manualDevice.address;
+					Properties.Settings.Default.autotransferDeviceAddress = autotransferService.manualDevice.address;
+					Properties.Settings.Default.autotransferDevicePort = autotransferService.manualDevice.port;
+					Properties.Settings.Default.autotransferDeviceTitle = autotransferSelectedDevice.fullname;
+				}
+				else if (autotransferService != null)
 				{
 					// Strips the domain from the resolved host name; for example, "phone.local."
 					// with domain "local." becomes "phone".

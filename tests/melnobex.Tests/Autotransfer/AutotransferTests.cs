@@ -75,6 +75,39 @@ namespace PhotoSync.Tests
         }
 
         [Fact]
+        public void ADeviceAddedByIPAddressIsSavedAsTheTarget()
+        {
+            PhotoSync main = ProgramFixture.Main;
+            // A saved manual device as the scanner hands it over: its alive answer and an
+            // unresolved service.
+            ServiceData chosen = new ServiceData(new ManualDevice { address = "127.0.0.1", port = 9206, system = "iOS", devicetype = "iPhone", name = "Phone 9206" });
+            chosen.service = new NetService("local.", "_photosync._tcp.", "photosync");
+            CheckBox enabled = SendKit.Get<CheckBox>(main, "checkBoxEnableAutotransfer");
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    Call(main, "didSelectDevice", new DeviceData { name = "Phone 9206", device = chosen.Device }, chosen);
+                    enabled.Checked = true;
+                    // The part of OK that stores the device; OK itself shows a fault in a
+                    // message box, which would hold this thread.
+                    Call(main, "saveAutotransferSettings");
+                });
+                Assert.Equal("127.0.0.1", Properties.Settings.Default.autotransferDeviceAddress);
+                Assert.Equal(9206, Properties.Settings.Default.autotransferDevicePort);
+                Assert.Equal("Phone 9206 (iPhone)", Properties.Settings.Default.autotransferDeviceTitle);
+            }
+            finally
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    enabled.Checked = false;
+                    Call(main, "saveAutotransferSettings");
+                });
+            }
+        }
+
+        [Fact]
         public void AnAddressThatDoesNotAnswerFallsBackToTheHostName()
         {
             string dir = SendKit.NewFolder();
