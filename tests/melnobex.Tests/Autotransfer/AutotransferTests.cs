@@ -88,6 +88,8 @@ namespace PhotoSync.Tests
                 ProgramFixture.Ui(() =>
                 {
                     Call(main, "didSelectDevice", new DeviceData { name = "Phone 9206", device = chosen.Device }, chosen);
+                    SendKit.Get<TextBox>(main, "textBoxAutotransferTargetAlbum").Text = "Holiday";
+                    SendKit.Get<TextBox>(main, "textBoxAutotransferFilename").Text = "photo.jpg";
                     enabled.Checked = true;
                     // The part of OK that stores the device; OK itself shows a fault in a
                     // message box, which would hold this thread.
